@@ -71,6 +71,14 @@ namespace UnityEngine
         /// <summary>A prefab: an object outside the scene that Instantiate copies.</summary>
         public static GameObject Prefab(string name) => new GameObject(name, false);
 
+        /// <summary>A child of a prefab or of a scene object, made on the same side.</summary>
+        public static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name, parent.inScene);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
         public static void Press(KeyCode key) => pressed.Add(key);
 
         public static void Run(float seconds)
@@ -153,7 +161,8 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.owner == g);
         }
 
-        internal static IEnumerable<T> Live<T>() =>
+        /// <summary>The components of that kind on the active objects of the scene.</summary>
+        public static IEnumerable<T> Live<T>() =>
             sceneObjects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
 
         // ---- components and messages

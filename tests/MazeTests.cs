@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MazeTests
+{
+    [Fact]
+    public void Level2BuildsAFullyConnectedMazeWithItsObjects()
+    {
+        Play.Level(2);
+        var maze = Play.Tagged("MazeGenerator").GetComponent<Maze>();
+        Assert.Equal(6, maze.x_size);
+        Assert.Equal(5, maze.y_size);
+
+        var walls = GameObject.Find("Maze").transform.Cast<Transform>().Select(t => t.gameObject).ToList();
+        Assert.Equal(7 * 5 + 6 * 6 - 1, walls.Count);
+        Assert.Equal(6 * 5 - 1, walls.Count(w => !w.activeSelf));
+
+        var reached = new HashSet<int> { 0 };
+        var open = new Queue<int>(reached);
+        while (open.Count > 0)
+        {
+            int c = open.Dequeue();
+            var ways = new List<(int, GameObject)> { (c + 1, maze.cells[c].West), (c - 1, maze.cells[c].East), (c + 6, maze.cells[c].North), (c - 6, maze.cells[c].South) };
+            foreach (var (next, wall) in ways)
+                if (next >= 0 && next < 30 && wall != null && !wall.activeSelf && reached.Add(next)) open.Enqueue(next);
+        }
+        Assert.Equal(30, reached.Count);
+
+        Assert.True(maze.cells[5].South == null);
+        var exit = Play.Tagged("Exit").transform;
+        Assert.Equal(new Vector3(19, 0, -4), exit.position);
+        Assert.Equal(90f, exit.rotation.eulerAngles.y, 3);
+
+        Assert.Equal(7 * 5, GameObject.FindGameObjectsWithTag("Boden").Length);
+        Assert.Null(Play.Tagged("MainCamera"));
+        Assert.Equal(new Vector3(-1.5f, 0.01f, 2f), Play.Tagged("Player").transform.position);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Pickup").Length);
+        Assert.Single(GameObject.FindGameObjectsWithTag("opponent"));
+        Assert.NotNull(GameObject.Find("opponent0"));
+        Assert.Single(GameObject.FindGameObjectsWithTag("Switch"));
+        Assert.NotNull(GameObject.Find("darkWay0"));
+        Play.NoErrors();
+    }
+}
