@@ -9,6 +9,7 @@ public class MazeTests
     public void Level2BuildsAFullyConnectedMazeWithItsObjects()
     {
         Play.Level(2);
+        Engine.Step();
         var maze = Play.Tagged("MazeGenerator").GetComponent<Maze>();
         Assert.Equal(6, maze.x_size);
         Assert.Equal(5, maze.y_size);
@@ -42,5 +43,26 @@ public class MazeTests
         Assert.Single(GameObject.FindGameObjectsWithTag("Switch"));
         Assert.NotNull(GameObject.Find("darkWay0"));
         Play.NoErrors();
+    }
+}
+
+public class MazeRuleTests
+{
+    [Theory]
+    [InlineData("level_1", 5, 0, 0, 0)]
+    [InlineData("level_3", 10, 2, 3, 1)]
+    [InlineData("level_4", 18, 3, 5, 2)]
+    [InlineData("multiplayer_1", 18, 1, 5, 0)]
+    public void SizeAndLevelSetTheNumbersOfThings(string scene, int xSize, int opponents, int darkWays, int switches)
+    {
+        Play.Fresh();
+        Engine.AddScene(scene, () => LevelScene.Build(xSize, 3));
+        Engine.Load(scene);
+        Engine.Step();
+        int level = scene[scene.Length - 1] - '0';
+        Assert.Equal(level, Play.Find<CountPickups>().totalPickupables);
+        Assert.Equal(opponents, GameObject.FindGameObjectsWithTag("opponent").Length);
+        Assert.Equal(darkWays, Enumerable.Range(0, 7).Count(i => GameObject.Find("darkWay" + i) != null));
+        Assert.Equal(switches, GameObject.FindGameObjectsWithTag("Switch").Length);
     }
 }

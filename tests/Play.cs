@@ -14,12 +14,12 @@ static class Play
         Fresh();
         LevelScene.Register();
         Engine.Load("level_" + level);
-        Engine.Step();
     }
 
     public static void Fresh()
     {
         Engine.Reset();
+        UnityEngine.Random.seed = 7;
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "maze-tests-" + Guid.NewGuid().ToString("N"));
     }
 
