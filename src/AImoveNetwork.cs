@@ -42,12 +42,12 @@ GameObject[] nodes;
 		// Endpunkte werden generiert und Startpunkt wird gesetzt
 		for (int i = 0; i < oppCount * 2; i++) 
 		{
-			// Even indices place a start node at the enemy and odd ones a random destination. The
-			// loop index is part of the node name, and Wait finds nodes by these names, e.g.
-			// "nodeDestination1".
+			// Opponent k gets node 2k, a start node at the enemy, and node 2k+1, a random
+			// destination. The loop index is part of the node name, and Wait finds nodes by these
+			// names, e.g. "nodeDestination1".
 			if(i % 2 == 0)
 			{
-				randomPos = opponents[i].transform.position;
+				randomPos = opponents[i / 2].transform.position;
 				GameObject thenode = Instantiate(Node, randomPos, Quaternion.identity) as GameObject;
 				thenode.name = "nodeStart" + i;
 			}
@@ -55,7 +55,7 @@ GameObject[] nodes;
 			{
 				randomPos = destinationPos();
 				// A single redraw when the point equals the start; the second draw is not checked.
-				if(randomPos == opponents[i - 1].transform.position)
+				if(randomPos == opponents[i / 2].transform.position)
 				{
 					randomPos = destinationPos();
 				}
@@ -118,7 +118,7 @@ GameObject[] nodes;
 				}
 				else
 				{
-					string s = ("nodeDestination" + (i+1));
+					string s = ("nodeDestination" + (2 * i + 1));
 					Node = GameObject.Find(s);
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3f;
 					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Node.transform.position;
@@ -138,7 +138,7 @@ GameObject[] nodes;
 		{
 			for(int i = 0; i < oppCount; i++)
 			{
-				lookDirection = new Ray(opponents[i].transform.position, transform.TransformDirection(Vector3.forward));
+				lookDirection = new Ray(opponents[i].transform.position, opponents[i].transform.TransformDirection(Vector3.forward));
 				Debug.DrawLine(opponents[i].transform.position, seeOpp.point, Color.cyan);
 
 				if(Physics.Raycast(lookDirection , out seeOpp, 60) && seeOpp.collider.tag == "Player")
@@ -148,7 +148,7 @@ GameObject[] nodes;
 				}
 				else
 				{
-					string s = ("nodeStart" + i);
+					string s = ("nodeStart" + (2 * i));
 					Node = GameObject.Find(s);
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3f;
 					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Node.transform.position;

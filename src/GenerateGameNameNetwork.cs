@@ -14,14 +14,16 @@ public class GenerateGameNameNetwork : MonoBehaviour
         foreach (HostData data in MasterServer.PollHostList())
         {
 
-            // MasterServer.PollHostList returns the cached host list, and one button is added for
-            // each host on every frame.
+            // Each host in the cached list gets one button; the list is cleared below, so a host
+            // is added only once.
             var newButton = Instantiate(myButton) as GameObject;
 			// Passing false keeps the button's local layout values, so it is placed inside the
 			// panel instead of staying where it was created.
 			newButton.transform.SetParent(myPanel.transform, false);
+            this.data = data;
         }
-        SetupMenuSceneButtons();
+        MasterServer.ClearHostList();
+        StartCoroutine(SetupMenuSceneButtons());
     }
 
     public void GameNameButton(HostData data)
@@ -49,8 +51,8 @@ public class GenerateGameNameNetwork : MonoBehaviour
         // Old listeners are cleared first, so running the setup again still leaves exactly one
         // click handler.
         connectButtonComponent.onClick.RemoveAllListeners();
-        // UnityAction takes no arguments, so this binds the parameterless GameNameButton overload.
-        connectButtonComponent.onClick.AddListener(GameNameButton);
+        // Connects to the listed host through GameNameButton(HostData).
+        connectButtonComponent.onClick.AddListener(() => GameNameButton(data));
     }
 
     private void GameNameButton()

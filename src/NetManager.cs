@@ -7,7 +7,7 @@ public class NetManager : NetworkManager
 	void OnConnectedToServer()
 	{
 		Network.isMessageQueueRunning = false;
-		Application.LoadLevel("multiplayer_level_1");
+		Application.LoadLevel("multiplayer_1");
 	}
 
 	/// <summary>

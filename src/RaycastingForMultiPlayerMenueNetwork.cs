@@ -39,7 +39,7 @@ public class RaycastingForMultiPlayerMenueNetwork : MonoBehaviour
 		highlightTime = 2.0f;
 		pointer = new PointerEventData (EventSystem.current);
 		ResetTimeToLookAt ();
-		SetupMenuSceneButtons ();
+		StartCoroutine (SetupMenuSceneButtons ());
 		currentPanel = mainMenuPanel;
 		input = GameObject.FindGameObjectWithTag ("NameInputField").GetComponent<InputField>();
 		// Random.Range with ints excludes its upper bound, so this covers 65 to 89.
@@ -137,7 +137,7 @@ public class RaycastingForMultiPlayerMenueNetwork : MonoBehaviour
 
 	public void StartGameButton()
 	{
-        Application.LoadLevel("multiplayer_level_1");
+        Application.LoadLevel("multiplayer_1");
 	}
 
 	public void ExitGame()

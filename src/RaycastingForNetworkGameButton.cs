@@ -31,7 +31,7 @@ public class RaycastingForNetworkGameButton : MonoBehaviour
 		highlightTime = 2.0f;
 		pointer = new PointerEventData (EventSystem.current);
 		ResetTimeToLookAt ();
-		SetupMenuSceneButtons ();
+		StartCoroutine (SetupMenuSceneButtons ());
 		currentPanel = gameMenuPanel;
 
 	}

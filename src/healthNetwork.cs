@@ -32,11 +32,8 @@ public class healthNetwork : NetworkBehaviour {
         infoScript = GameObject.FindGameObjectWithTag("InfoPanel").GetComponent<InfoPanelNetwork>();
         pickupScript = GameObject.FindGameObjectWithTag("PickupContent").GetComponent<CountPickupsNetwork>();
         pickups = GameObject.FindGameObjectsWithTag("Pickup");
-        int levelNumberIndex = Application.loadedLevelName.IndexOf("multiplayer");
-        // Without "multiplayer" in the scene name, the whole name is parsed and must be an
-        // integer, or int.Parse throws. Example: "multiplayer3" gives "3".
-        levelNumberIndex = levelNumberIndex < 0 ? 0 : levelNumberIndex + "multiplayer".Length;
-        int pickupsInGame = int.Parse(Application.loadedLevelName.Substring(levelNumberIndex));                 // Parst den Substring nach multiplayer und speichert die Anzahl der Multiplayerlevel auf das Level sein
+        // The level number is the text after the first "_", e.g. "multiplayer_1" gives 1.
+        int pickupsInGame = int.Parse(Application.loadedLevelName.Substring(Application.loadedLevelName.IndexOf("_") + 1));                 // Parst den Substring nach multiplayer und speichert die Anzahl der Multiplayerlevel auf das Level sein
 
         // The array is sized from the scene-name number but filled from the pickups found. More
         // pickups than that number throws IndexOutOfRangeException.

@@ -1,0 +1,340 @@
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>A second peer listening for discovery broadcasts.</summary>
+public class Listener : NetworkDiscovery
+{
+    public string heard;
+    public override void OnReceivedBroadcast(string fromAddress, string data) => heard = data;
+}
+
+static class Multiplayer
+{
+    static GameObject Box(string name, string tag, Vector3 size, bool trigger = false) => LevelScene.Prefab(name, tag, size, trigger);
+
+    /// <summary>The networked player: its controller and cameras wait for OnStartLocalPlayer.</summary>
+    public static GameObject Player(bool inLevel)
+    {
+        var player = Engine.Prefab("NetPlayer");
+        player.tag = "Player";
+        var cc = player.AddComponent<CharacterController>();
+        cc.enabled = false;
+        var setup = player.AddComponent<Player_NetworkSetup>();
+        setup.cc = cc;
+        foreach (var side in new[] { "Left", "Right" })
+        {
+            var eye = Engine.Child(player, "Camera" + side).AddComponent<Camera>();
+            eye.enabled = false;
+            typeof(Player_NetworkSetup).GetField("myCamera" + side, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(setup, eye);
+        }
+        var single = player.AddComponent<PlayerControllerScript>();
+        single.enabled = false;
+        if (!inLevel) return player;
+        player.AddComponent<RaycastingForMovementPauseTrigger>();
+        player.AddComponent<PlayerControllerScriptNetwork>().walkSpeed = 2;
+        player.AddComponent<healthNetwork>();
+        Engine.Child(player, "Head").AddComponent<RaycastingForMovementPauseTriggerNetwork>();
+        Engine.Child(player, "PlayerAnchor");
+        return player;
+    }
+
+    public static void Level()
+    {
+        var pickup = Box("Pickup", "Pickup", Vector3.one, true);
+        pickup.AddComponent<Pickupable>();
+        pickup.AddComponent<Spinning>();
+        pickup.AddComponent<PickupableNetwork>();
+        pickup.AddComponent<SpinningNetwork>().yawDegree = 90;
+        var player = Player(true);
+        player.GetComponent<healthNetwork>().pickup = pickup;
+        new GameObject("NetworkManager").AddComponent<NetManager>().playerPrefab = player;
+
+        var maze = new GameObject("MazeGenerator") { tag = "MazeGenerator" }.AddComponent<MazeNetwork>();
+        maze.Wand = Box("Wall", "Wall", new Vector3(0.2f, 4, LevelScene.WallLength));
+        maze.Boden = Box("Boden", "Boden", new Vector3(LevelScene.WallLength, 0.2f, LevelScene.WallLength));
+        maze.Exit = LevelScene.ExitPrefab();
+        maze.Exit.transform.GetChild(0).gameObject.AddComponent<LevelCompleteTriggerNetwork>();
+        maze.Player = player;
+        maze.Opponent = Box("Opponent", "opponent", new Vector3(1, 2, 1));
+        maze.Opponent.AddComponent<NavMeshAgent>();
+        maze.Schalter = Box("Switch", "Switch", new Vector3(1, 4, 1), true);
+        maze.Schalter.AddComponent<WandAnimationNetwork>();
+        maze.pickup = pickup;
+        maze.wandLaenge = LevelScene.WallLength;
+        maze.x_size = 10;
+        maze.y_size = 4;
+        var ai = new GameObject("Opponents").AddComponent<AImoveNetwork>();
+        ai.Node = Engine.Prefab("Node");
+        ai.Node.tag = "node";
+        ai.Player = player;
+
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var panel = new GameObject("InfoPanel") { tag = "InfoPanel" };
+        var info = panel.AddComponent<InfoPanel>();
+        info.startLevelMessage = "Find the pickup!";
+        info.nextLevelMessage = "Next level!";
+        var infoNetwork = panel.AddComponent<InfoPanelNetwork>();
+        infoNetwork.startLevelMessage = info.startLevelMessage;
+        infoNetwork.nextLevelMessage = info.nextLevelMessage;
+        var message = Engine.Child(panel, "Message");
+        message.AddComponent<Text>();
+        message.AddComponent<MessageNetwork>();
+        var countdown = LevelScene.Text<Countdown>("Countdown", "Countdown");
+        countdown.countdownTimeLevelStart = countdown.countdownTimeLevelEnd = 3;
+        var countdownNetwork = countdown.gameObject.AddComponent<CountdownNetwork>();
+        countdownNetwork.countdownTimeLevelStart = countdownNetwork.countdownTimeLevelEnd = 3;
+        LevelScene.Text<TimerNetwork>("Timer");
+        LevelScene.Text<CountPickupsNetwork>("PickupCounter", "PickupContent").gameObject.AddComponent<CountPickups>();
+        new GameObject("Lives") { tag = "HealthContent" }.AddComponent<Text>();
+        new GameObject("PickupCount").AddComponent<PickupCountNetwork>();
+        for (int i = 0; i < 2; i++)
+            new GameObject("MinimapCamera") { tag = "MinimapCamera" }.AddComponent<Camera>().enabled = false;
+        new GameObject("LastLevel").AddComponent<LastLevelNetwork>();
+        var body = new GameObject("Body").AddComponent<StickOnObjectNetwork>();
+        body.objectToStickOnLeft = new GameObject("LeftEye").transform;
+        body.objectToStickOnRight = new GameObject("RightEye").transform;
+    }
+}
+
+public class MultiplayerTests
+{
+    static Button Tagged(string tag) => Play.Tagged(tag).GetComponent<Button>();
+    static GameObject[] Players => GameObject.FindGameObjectsWithTag("Player");
+
+    [Fact]
+    public void HostAndJoinSpawnTheLocalPlayerAndTheMenuIsWiredAgain()
+    {
+        Play.Fresh();
+        Transform head = null;
+        Engine.AddScene("Splash", () => { });
+        Engine.AddScene("MainMenu", () => { });
+        Engine.AddScene("NetworkMenu", () =>
+        {
+            Menus.Key("Host", "HostButton", 0);
+            Menus.Key("Join", "ClientButton", 3);
+            var menu = new GameObject("Head").AddComponent<RaycastingForMultiPlayerMenue>();
+            menu.playerPrefab = Multiplayer.Player(false);
+            head = menu.transform;
+        });
+        Engine.Load("NetworkMenu");
+        Engine.Run(0.4f);
+        Tagged("ClientButton").onClick.Invoke();
+        Assert.Contains(Engine.Errors, e => e.Contains("localhost:7777"));
+        Assert.Empty(Players);
+
+        Menus.Look(head, Tagged("HostButton"));
+        Play.Until(() => Players.Length > 0, 2.1f);
+        Menus.Look(head, null);
+        Assert.True(NetworkServer.active);
+        Assert.Equal(7777, NetworkManager.singleton.networkPort);
+        var player = Players[0];
+        Assert.True(player.GetComponent<Player_NetworkSetup>().isLocalPlayer);
+        Assert.True(player.GetComponent<CharacterController>().enabled);
+        Assert.True(player.GetComponent<PlayerControllerScript>().enabled);
+        Assert.All(player.transform.Cast<Transform>().Select(t => t.GetComponent<Camera>()), c => Assert.True(c.enabled));
+
+        Tagged("ClientButton").onClick.Invoke();
+        Assert.Equal("localhost", NetworkManager.singleton.networkAddress);
+        Engine.Step();
+        Assert.Equal(2, Players.Length);
+
+        Engine.Load("MainMenu");
+        Engine.Load("NetworkMenu");
+        Engine.Run(0.4f);
+        Tagged("HostButton").onClick.Invoke();
+        Engine.Step();
+        Assert.Single(Players);
+    }
+
+    [Fact]
+    public void NetManagerLoadsTheLevelOnConnectAndDropsALeavingClientsPlayers()
+    {
+        Play.Fresh();
+        NetManager manager = null;
+        Engine.AddScene("Lobby", () => (manager = new GameObject("NetworkManager").AddComponent<NetManager>()).playerPrefab = Multiplayer.Player(false));
+        Engine.AddScene("multiplayer_1", () => { });
+        Engine.Load("Lobby");
+        var client = manager.StartHost();
+        Engine.Step();
+        Assert.Single(Players);
+        manager.OnServerDisconnect(client.connection);
+        Engine.Step();
+        Assert.Empty(Players);
+
+        Network.Connect(new HostData());
+        Engine.Step();
+        Assert.Equal("multiplayer_1", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void DiscoveryMenuHostsJoinsConnectsStartsAndEnds()
+    {
+        Play.Fresh();
+        RectTransform main = null, games = null, players = null;
+        GameObject label = null;
+        Transform head = null;
+        Engine.AddScene("Lobby", () =>
+        {
+            var discovery = new GameObject("Discovery").AddComponent<NetDiscovery>();
+            label = new GameObject("StartGameLabel");
+            label.SetActive(false);
+            new GameObject("GameManager").AddComponent<NewScript>().showButtonStartGame = label;
+            main = new GameObject("MainPanel").AddComponent<RectTransform>();
+            games = new GameObject("GamePanel").AddComponent<RectTransform>();
+            players = new GameObject("PlayerPanel").AddComponent<RectTransform>();
+            games.gameObject.SetActive(false);
+            players.gameObject.SetActive(false);
+            new GameObject("Name") { tag = "NameInputField" }.AddComponent<InputField>();
+            new GameObject("GameName") { tag = "InputField" }.AddComponent<InputField>().gameObject.AddComponent<GenerateGameName>();
+            float x = -4;
+            foreach (var tag in new[] { "HostButton", "JoinButton", "ConnectButton", "StartGameButton", "EndButton" }) Menus.Key(tag, tag, x++);
+            var menu = new GameObject("Head").AddComponent<RaycastingForMultiPlayerMenueNetwork>();
+            menu.netDiscovery = discovery;
+            menu.mainMenuPanel = main;
+            menu.gameMenuPanel = games;
+            menu.playerMenuPanel = players;
+            head = menu.transform;
+        });
+        Engine.AddScene("multiplayer_1", () => { });
+        Engine.Load("Lobby");
+        Engine.Step();
+        Assert.Matches(new Regex("^Player [0-9]{1,2}$"), Play.Tagged("NameInputField").GetComponent<InputField>().text);
+        Assert.Matches(new Regex("^Game[A-Z][0-9]{1,2}$"), Play.Tagged("InputField").GetComponent<InputField>().text);
+
+        Menus.Gaze(head, Tagged("HostButton"));
+        Menus.Look(head, null);
+        Assert.True(players.gameObject.activeSelf);
+        Assert.False(main.gameObject.activeSelf);
+        Assert.True(label.activeSelf);
+        var peer = new GameObject("Peer").AddComponent<Listener>();
+        peer.Initialize();
+        peer.StartAsClient();
+        Engine.Run(0.1f);
+        Assert.Equal("HELLO", peer.heard);
+
+        Tagged("JoinButton").onClick.Invoke();
+        Assert.True(games.gameObject.activeSelf);
+        Assert.False(players.gameObject.activeSelf);
+        Tagged("ConnectButton").onClick.Invoke();
+        Assert.True(players.gameObject.activeSelf);
+        Assert.False(games.gameObject.activeSelf);
+        Play.NoErrors();
+
+        Tagged("EndButton").onClick.Invoke();
+        Assert.True(Engine.HasQuit);
+        Tagged("StartGameButton").onClick.Invoke();
+        Engine.Step();
+        Assert.Equal("multiplayer_1", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void GameListShowsOneButtonPerListedHostAndConnectsToIt()
+    {
+        Play.Fresh();
+        Transform panel = null;
+        RectTransform games = null, players = null;
+        Engine.AddScene("GameList", () =>
+        {
+            new GameObject("NetworkManager").AddComponent<NetManager>();
+            panel = new GameObject("Panel").transform;
+            var list = new GameObject("List").AddComponent<GenerateGameNameNetwork>();
+            list.myPanel = panel.gameObject;
+            list.myButton = Engine.Prefab("GameButton");
+            list.myButton.AddComponent<Button>();
+            Menus.Key("Connect", "ConnectButton", 0);
+            Menus.Key("Start", "StartGameButton", 2);
+            games = new GameObject("GamePanel").AddComponent<RectTransform>();
+            players = new GameObject("PlayerPanel").AddComponent<RectTransform>();
+            players.gameObject.SetActive(false);
+            var gaze = new GameObject("Head").AddComponent<RaycastingForNetworkGameButton>();
+            gaze.gameMenuPanel = games;
+            gaze.playerMenuPanel = players;
+            gaze.transform.rotation = Quaternion.Euler(-90, 0, 0);
+        });
+        Engine.AddScene("multiplayer_1", () => { });
+        MasterServer.RegisterHost("maze", "GameA");
+        MasterServer.RegisterHost("maze", "GameB");
+        Engine.Load("GameList");
+        Engine.Run(0.4f);
+        Assert.Equal(2, panel.childCount);
+
+        Tagged("StartGameButton").onClick.Invoke();
+        Assert.True(players.gameObject.activeSelf);
+        Assert.False(games.gameObject.activeSelf);
+
+        Tagged("ConnectButton").onClick.Invoke();
+        Assert.True(Network.isClient);
+        Engine.Step();
+        Assert.Equal("multiplayer_1", Application.loadedLevelName);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void MultiplayerLevelPlaysThroughAsTheSinglePlayerOneDoes()
+    {
+        Play.Fresh();
+        Engine.AddScene("multiplayer_1", Multiplayer.Level);
+        Engine.AddScene("InterLevelMenu", () => Menus.InterLevel(false));
+        NetworkServer.Listen(7777);
+        Engine.Load("multiplayer_1");
+        Engine.Step();
+
+        Assert.Equal(2, Players.Length);
+        var local = Players.Single(p => p.GetComponent<PlayerControllerScriptNetwork>().isLocalPlayer);
+        var other = Players.Single(p => p != local);
+        var start = local.transform.position;
+        var pickup = Play.Tagged("Pickup");
+        Assert.Single(GameObject.FindGameObjectsWithTag("Pickup"));
+        Assert.Equal("0 / 1", Play.Shown<CountPickupsNetwork>());
+        Assert.Equal("3 / 3", Play.Tagged("HealthContent").GetComponent<Text>().text);
+        var opponents = GameObject.FindGameObjectsWithTag("opponent");
+        Assert.Equal(2, opponents.Length);
+
+        local.transform.position = start + new Vector3(0, 100, 0);
+        Engine.Run(3.1f);
+        Assert.Equal("00:00:00", Play.Shown<TimerNetwork>());
+        Vector3 here = local.transform.position, there = other.transform.position;
+        Engine.Run(1);
+        Assert.Equal(here.z + 2, local.transform.position.z, 3);
+        Assert.Equal(there, other.transform.position);
+        Assert.Equal("00:00:01", Play.Shown<TimerNetwork>());
+
+        Engine.Run(1.5f);
+        for (int k = 0; k < 2; k++)
+            Assert.Equal(GameObject.Find("nodeDestination" + (2 * k + 1)).transform.position, opponents[k].GetComponent<NavMeshAgent>().destination);
+
+        local.transform.position = opponents[0].transform.position;
+        Engine.Step();
+        Assert.Equal("2 / 3", Play.Tagged("HealthContent").GetComponent<Text>().text);
+        Assert.Equal(start, local.transform.position);
+
+        var wall = GameObject.FindGameObjectsWithTag("Wall").First(w => w.transform.rotation.eulerAngles.y == 0 && w.transform.position.x > 0);
+        MazeNetwork.setSchalterPos(wall.transform.position + new Vector3(0.6f, -1.9f, 0));
+        var lever = (GameObject)Object.Instantiate(Play.Find<MazeNetwork>().Schalter, MazeNetwork.getSchalterPos(), Quaternion.identity);
+        Engine.Step();
+        local.transform.position = lever.transform.position;
+        Play.Until(() => wall.transform.position.y < -4.9f, 20);
+
+        local.transform.position = pickup.transform.position;
+        Engine.Step();
+        Engine.Step();
+        Assert.True(pickup == null);
+        Assert.True(Play.Tagged("Exit").GetComponent<BoxCollider>().isTrigger);
+
+        local.transform.position = GameObject.Find("LevelCompleteTrigger").transform.position;
+        Engine.Step();
+        Assert.Equal("Next level!", Play.Shown<MessageNetwork>());
+        here = local.transform.position;
+        Engine.Run(1);
+        Assert.Equal(here, local.transform.position);
+        Engine.Run(2.1f);
+        Assert.Equal("InterLevelMenu", Application.loadedLevelName);
+        Assert.Equal("multiplayer_1", LastLevel.getLastLevel());
+        Play.NoErrors();
+    }
+}
