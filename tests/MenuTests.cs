@@ -64,7 +64,6 @@ static class Menus
 
 public class MenuTests
 {
-    static Button Tagged(string tag) => Play.Tagged(tag).GetComponent<Button>();
 
     [Fact]
     public void SplashShowsTheSecondPictureThenLoadsSceneOne()
@@ -107,7 +106,7 @@ public class MenuTests
         });
         LevelScene.Register();
         Engine.Load("Menu");
-        var start = Tagged(startTag);
+        var start = Play.Button(startTag);
         var seen = start.GetComponent<Seen>();
         Menus.Look(head, start);
         Engine.Step();
@@ -138,13 +137,13 @@ public class MenuTests
         LastLevel.setLastLevel("level_3");
         Engine.Load("InterLevelMenu");
         Seen.quit = false;
-        Menus.Gaze(head, Tagged("EndButton"));
+        Menus.Gaze(head, Play.Button("EndButton"));
         Assert.True(Seen.quit);
         Assert.True(Engine.HasQuit);
 
         Menus.Look(head, null);
         Engine.Step();
-        Menus.Gaze(head, Tagged("NextLevel"));
+        Menus.Gaze(head, Play.Button("NextLevel"));
         Assert.Equal("level_4", Application.loadedLevelName);
     }
 }
@@ -235,16 +234,16 @@ public class HighscoreTests
         Assert.Equal("Time\n00:01:05", Times);
 
         Seen.quit = false;
-        Play.Tagged("EndButton").GetComponent<Button>().onClick.Invoke();
+        Play.Button("EndButton").onClick.Invoke();
         Assert.True(Engine.HasQuit);
-        Play.Tagged("NextLevel").GetComponent<Button>().onClick.Invoke();
+        Play.Button("NextLevel").onClick.Invoke();
         Engine.Step();
         Assert.Equal("level_3", Application.loadedLevelName);
         Play.NoErrors();
 
         LastLevel.setLastLevel("level_10");
         Engine.Load("InterLevelMenu");
-        Play.Tagged("NextLevel").GetComponent<Button>().onClick.Invoke();
+        Play.Button("NextLevel").onClick.Invoke();
         Engine.Step();
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }

@@ -103,7 +103,6 @@ static class Multiplayer
 
 public class MultiplayerTests
 {
-    static Button Tagged(string tag) => Play.Tagged(tag).GetComponent<Button>();
     static GameObject[] Players => GameObject.FindGameObjectsWithTag("Player");
 
     [Fact]
@@ -123,11 +122,11 @@ public class MultiplayerTests
         });
         Engine.Load("NetworkMenu");
         Engine.Run(0.4f);
-        Tagged("ClientButton").onClick.Invoke();
+        Play.Button("ClientButton").onClick.Invoke();
         Assert.Contains(Engine.Errors, e => e.Contains("localhost:7777"));
         Assert.Empty(Players);
 
-        Menus.Look(head, Tagged("HostButton"));
+        Menus.Look(head, Play.Button("HostButton"));
         Play.Until(() => Players.Length > 0, 2.1f);
         Menus.Look(head, null);
         Assert.True(NetworkServer.active);
@@ -138,7 +137,7 @@ public class MultiplayerTests
         Assert.True(player.GetComponent<PlayerControllerScript>().enabled);
         Assert.All(player.transform.Cast<Transform>().Select(t => t.GetComponent<Camera>()), c => Assert.True(c.enabled));
 
-        Tagged("ClientButton").onClick.Invoke();
+        Play.Button("ClientButton").onClick.Invoke();
         Assert.Equal("localhost", NetworkManager.singleton.networkAddress);
         Engine.Step();
         Assert.Equal(2, Players.Length);
@@ -146,7 +145,7 @@ public class MultiplayerTests
         Engine.Load("MainMenu");
         Engine.Load("NetworkMenu");
         Engine.Run(0.4f);
-        Tagged("HostButton").onClick.Invoke();
+        Play.Button("HostButton").onClick.Invoke();
         Engine.Step();
         Assert.Single(Players);
     }
@@ -206,7 +205,7 @@ public class MultiplayerTests
         Assert.Matches(new Regex("^Player [0-9]{1,2}$"), Play.Tagged("NameInputField").GetComponent<InputField>().text);
         Assert.Matches(new Regex("^Game[A-Z][0-9]{1,2}$"), Play.Tagged("InputField").GetComponent<InputField>().text);
 
-        Menus.Gaze(head, Tagged("HostButton"));
+        Menus.Gaze(head, Play.Button("HostButton"));
         Menus.Look(head, null);
         Assert.True(players.gameObject.activeSelf);
         Assert.False(main.gameObject.activeSelf);
@@ -217,17 +216,17 @@ public class MultiplayerTests
         Engine.Run(0.1f);
         Assert.Equal("HELLO", peer.heard);
 
-        Tagged("JoinButton").onClick.Invoke();
+        Play.Button("JoinButton").onClick.Invoke();
         Assert.True(games.gameObject.activeSelf);
         Assert.False(players.gameObject.activeSelf);
-        Tagged("ConnectButton").onClick.Invoke();
+        Play.Button("ConnectButton").onClick.Invoke();
         Assert.True(players.gameObject.activeSelf);
         Assert.False(games.gameObject.activeSelf);
         Play.NoErrors();
 
-        Tagged("EndButton").onClick.Invoke();
+        Play.Button("EndButton").onClick.Invoke();
         Assert.True(Engine.HasQuit);
-        Tagged("StartGameButton").onClick.Invoke();
+        Play.Button("StartGameButton").onClick.Invoke();
         Engine.Step();
         Assert.Equal("multiplayer_1", Application.loadedLevelName);
     }
@@ -263,11 +262,11 @@ public class MultiplayerTests
         Engine.Run(0.4f);
         Assert.Equal(2, panel.childCount);
 
-        Tagged("StartGameButton").onClick.Invoke();
+        Play.Button("StartGameButton").onClick.Invoke();
         Assert.True(players.gameObject.activeSelf);
         Assert.False(games.gameObject.activeSelf);
 
-        Tagged("ConnectButton").onClick.Invoke();
+        Play.Button("ConnectButton").onClick.Invoke();
         Assert.True(Network.isClient);
         Engine.Step();
         Assert.Equal("multiplayer_1", Application.loadedLevelName);

@@ -24,6 +24,7 @@ static class Play
     }
 
     public static GameObject Tagged(string tag) => GameObject.FindGameObjectWithTag(tag);
+    public static UnityEngine.UI.Button Button(string tag) => Tagged(tag).GetComponent<UnityEngine.UI.Button>();
     public static T Find<T>() => Engine.Live<T>().FirstOrDefault();
     public static string Shown<T>() where T : Component => Find<T>().GetComponent<UnityEngine.UI.Text>().text;
 
