@@ -151,8 +151,6 @@ namespace UnityEngine
     {
         public string gameType;
         public string gameName;
-        public string[] ip;
-        public int port;
     }
 
     public static class Network
@@ -182,7 +180,7 @@ namespace UnityEngine
 
         public static void RegisterHost(string gameTypeName, string gameName)
         {
-            hosts.Add(new HostData { gameType = gameTypeName, gameName = gameName, ip = new[] { "localhost" }, port = NetworkServer.listenPort ?? 0 });
+            hosts.Add(new HostData { gameType = gameTypeName, gameName = gameName });
         }
 
         public static HostData[] PollHostList() => hosts.ToArray();
