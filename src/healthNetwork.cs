@@ -33,7 +33,7 @@ public class healthNetwork : NetworkBehaviour {
         pickupScript = GameObject.FindGameObjectWithTag("PickupContent").GetComponent<CountPickupsNetwork>();
         pickups = GameObject.FindGameObjectsWithTag("Pickup");
         // The level number is the text after the first "_", e.g. "multiplayer_1" gives 1.
-        int pickupsInGame = int.Parse(Application.loadedLevelName.Substring(Application.loadedLevelName.IndexOf("_") + 1));                 // Parst den Substring nach multiplayer und speichert die Anzahl der Multiplayerlevel auf das Level sein
+        int pickupsInGame = int.Parse(Application.loadedLevelName.Substring(Application.loadedLevelName.IndexOf("_") + 1));                 // Parst den Substring nach dem ersten "_" und speichert die Nummer des Levels
 
         // The array is sized from the scene-name number but filled from the pickups found. More
         // pickups than that number throws IndexOutOfRangeException.
