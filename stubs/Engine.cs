@@ -184,7 +184,8 @@ namespace UnityEngine
             foreach (Transform child in g.transform) AwakeTree(child.gameObject);
         }
 
-        internal static void StopRoutines(GameObject g)
+        /// <summary>Ends the coroutines of behaviours whose object is no longer active.</summary>
+        internal static void StopInactiveRoutines()
         {
             foreach (var c in routines) if (!c.owner.gameObject.activeInHierarchy) c.done = true;
         }

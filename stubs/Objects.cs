@@ -59,7 +59,7 @@ namespace UnityEngine
             if (active == value) return;
             active = value;
             if (value) Engine.AwakeTree(this);
-            else Engine.StopRoutines(this);
+            else Engine.StopInactiveRoutines();
         }
 
         public bool CompareTag(string t) => tag == t;

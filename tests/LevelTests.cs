@@ -99,13 +99,12 @@ public class LevelTests
         Assert.Equal("2", Play.Shown<Countdown>());
         Engine.Run(1);
         Assert.Equal("1", Play.Shown<Countdown>());
-        Vector3 before = Player.transform.position;
         Engine.Run(1);
         Assert.False(InfoPanel.activeSelf);
         Assert.Equal("", Play.Shown<Countdown>());
         Assert.Equal("00:00:00", Play.Shown<Timer>());
 
-        before = Player.transform.position;
+        Vector3 before = Player.transform.position;
         Engine.Run(2);
         Assert.Equal(before.z + 2 * Player.GetComponent<PlayerControllerScript>().walkSpeed, Player.transform.position.z, 3);
         Assert.Equal("00:00:02", Play.Shown<Timer>());
