@@ -100,7 +100,7 @@ public class AImove : MonoBehaviour {
 			// Is the object in front of me a Player?
 			if (Physics.Raycast (lookDirection, out seeOpp, 60) && seeOpp.collider.tag == "Player") {
 				transform.GetComponent <NavMeshAgent> ().speed = 3.6f;
-				transform.GetComponent <NavMeshAgent> ().destination = Player.transform.position;
+				transform.GetComponent <NavMeshAgent> ().destination = seeOpp.transform.position;
 			}
 			else {
 				string name = "nodeDestination_" + gameObject.name;
@@ -125,7 +125,7 @@ public class AImove : MonoBehaviour {
 			if (Physics.Raycast (lookDirection, out seeOpp, 60) && seeOpp.collider.tag == "Player") {
 				print ("Verfolgung aufgenommen");
 				transform.GetComponent <NavMeshAgent> ().speed = 3.6f;
-				transform.GetComponent <NavMeshAgent> ().destination = Player.transform.position;
+				transform.GetComponent <NavMeshAgent> ().destination = seeOpp.transform.position;
 			} else {
 				string name = "nodeStart_" + gameObject.name;
 				NodeStart = GameObject.Find (name);

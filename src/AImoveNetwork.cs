@@ -114,7 +114,7 @@ GameObject[] nodes;
 				if(Physics.Raycast(lookDirection , out seeOpp, 60) && seeOpp.collider.tag == "Player")
 				{
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3.6f;
-					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Player.transform.position;
+					opponents[i].transform.GetComponent<NavMeshAgent>().destination = seeOpp.transform.position;
 				}
 				else
 				{
@@ -144,7 +144,7 @@ GameObject[] nodes;
 				if(Physics.Raycast(lookDirection , out seeOpp, 60) && seeOpp.collider.tag == "Player")
 				{
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3.6f;
-					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Player.transform.position;
+					opponents[i].transform.GetComponent<NavMeshAgent>().destination = seeOpp.transform.position;
 				}
 				else
 				{

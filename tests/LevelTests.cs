@@ -49,7 +49,7 @@ public class LevelTests
         Player.transform.position = new Vector3(100, 0, 103);
         Engine.Step();
         Assert.Equal(3.6f, agent.speed);
-        Assert.Equal(opponent.GetComponent<AImove>().Player.transform.position, agent.destination);
+        Assert.Equal(Player.transform.position, agent.destination);
         Play.NoErrors();
     }
 
