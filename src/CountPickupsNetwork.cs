@@ -69,10 +69,10 @@ public class CountPickupsNetwork : NetworkBehaviour
         foreach (GameObject g in goArray)
         {
             totalPickupables++;
-            Pickupable pickupable = g.GetComponent<Pickupable>();
+            PickupableNetwork pickupable = g.GetComponent<PickupableNetwork>();
             if (pickupable == null)
             {
-                Debug.LogError("Script 'Pickupable' bei GameObject mit Tag 'Pickup' nicht gefunden");
+                Debug.LogError("Script 'PickupableNetwork' bei GameObject mit Tag 'Pickup' nicht gefunden");
                 continue;
             }
             pickupable.OnPickup += CountPickupsOnCollecting;

@@ -34,6 +34,8 @@ public class RaycastingForMultiPlayerMenueNetwork : MonoBehaviour
 
 	private InputField input;
 
+	private const string gameType = "maze";
+
 	private void Start ()
 	{
 		highlightTime = 2.0f;
@@ -111,21 +113,26 @@ public class RaycastingForMultiPlayerMenueNetwork : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hosting advertises the game through discovery and opens the player panel with the start
-	/// button shown.
+	/// Hosting starts the server on port 7777, lists the game under the name in the "InputField"
+	/// field with the master server, advertises it through discovery and opens the player panel
+	/// with the start button shown.
 	/// </summary>
 	public void StartupHost()
 	{
+		Network.InitializeServer (4, 7777, false);
+		MasterServer.RegisterHost (gameType, GameObject.FindGameObjectWithTag ("InputField").GetComponent<InputField>().text);
 		netDiscovery.StartAsServer ();
 		ChangeTo (playerMenuPanel);
 		NewScript.me.showButtonStartGame.SetActive(true);
 	}
 
 	/// <summary>
-	/// Joining listens for discovery broadcasts and shows the game list panel.
+	/// Joining asks the master server for the listed games, listens for discovery broadcasts and
+	/// shows the game list panel.
 	/// </summary>
 	public void JoinGame()
 	{
+		MasterServer.RequestHostList (gameType);
 		netDiscovery.StartAsClient ();
 		ChangeTo (gameMenuPanel);
 	}

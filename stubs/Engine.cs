@@ -42,11 +42,11 @@ namespace UnityEngine
             sceneObjects.Clear(); behaviours.Clear(); routines.Clear(); destroyQueue.Clear(); scenes.Clear();
             touching.Clear(); pressed.Clear(); down.Clear(); Log.Clear();
             HasQuit = false; frame = 0; time = levelStart = 0; levelName = ""; pendingLoad = null;
-            Network.isClient = false; Network.isMessageQueueRunning = true;
+            Network.isClient = Network.isServer = false; Network.isMessageQueueRunning = true;
             Networking.NetworkServer.Reset();
             Networking.NetworkManager.singleton = null;
             Networking.NetworkDiscovery.servers.Clear();
-            MasterServer.hosts.Clear();
+            MasterServer.listed = null; MasterServer.received.Clear();
             DInput.magnet_trigger = 0;
         }
 

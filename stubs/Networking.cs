@@ -156,7 +156,7 @@ namespace UnityEngine
     public static class Network
     {
         public static bool isClient;
-        public static bool isServer => NetworkServer.active;
+        public static bool isServer { get; internal set; }
         public static bool isMessageQueueRunning = true;
 
         /// <summary>The object belongs to this peer, so its network scripts are the local player's.</summary>
@@ -165,6 +165,12 @@ namespace UnityEngine
             var copy = Object.Instantiate(prefab, position, rotation);
             NetworkBehaviour.MakeLocal(copy as GameObject ?? ((Component)copy).gameObject);
             return copy;
+        }
+
+        public static void InitializeServer(int connections, int listenPort, bool useNat)
+        {
+            isServer = true;
+            Engine.SendToScene("OnServerInitialized");
         }
 
         public static void Connect(HostData host)
@@ -176,14 +182,22 @@ namespace UnityEngine
 
     public static class MasterServer
     {
-        internal static readonly List<HostData> hosts = new List<HostData>();
+        // This process is one host: registering again updates its listing.
+        internal static HostData listed;
+        internal static readonly List<HostData> received = new List<HostData>();
 
         public static void RegisterHost(string gameTypeName, string gameName)
         {
-            hosts.Add(new HostData { gameType = gameTypeName, gameName = gameName });
+            listed = new HostData { gameType = gameTypeName, gameName = gameName };
         }
 
-        public static HostData[] PollHostList() => hosts.ToArray();
-        public static void ClearHostList() => hosts.Clear();
+        public static void RequestHostList(string gameTypeName)
+        {
+            received.Clear();
+            if (listed != null && listed.gameType == gameTypeName) received.Add(listed);
+        }
+
+        public static HostData[] PollHostList() => received.ToArray();
+        public static void ClearHostList() => received.Clear();
     }
 }

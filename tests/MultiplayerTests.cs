@@ -43,6 +43,46 @@ static class Multiplayer
         return player;
     }
 
+    /// <summary>The discovery lobby; with the game list, that list and its gaze sit on the game panel.</summary>
+    public static RaycastingForMultiPlayerMenueNetwork Lobby(bool gameList)
+    {
+        RaycastingForMultiPlayerMenueNetwork menu = null;
+        Engine.AddScene("Lobby", () =>
+        {
+            var discovery = new GameObject("Discovery").AddComponent<NetDiscovery>();
+            var label = new GameObject("StartGameLabel");
+            label.SetActive(false);
+            new GameObject("GameManager").AddComponent<NewScript>().showButtonStartGame = label;
+            var main = new GameObject("MainPanel").AddComponent<RectTransform>();
+            var games = new GameObject("GamePanel").AddComponent<RectTransform>();
+            var players = new GameObject("PlayerPanel").AddComponent<RectTransform>();
+            games.gameObject.SetActive(false);
+            players.gameObject.SetActive(false);
+            new GameObject("Name") { tag = "NameInputField" }.AddComponent<InputField>();
+            new GameObject("GameName") { tag = "InputField" }.AddComponent<InputField>().gameObject.AddComponent<GenerateGameName>();
+            float x = -4;
+            foreach (var tag in new[] { "HostButton", "JoinButton", "ConnectButton", "StartGameButton", "EndButton" }) Menus.Key(tag, tag, x++);
+            menu = new GameObject("Head").AddComponent<RaycastingForMultiPlayerMenueNetwork>();
+            menu.netDiscovery = discovery;
+            menu.mainMenuPanel = main;
+            menu.gameMenuPanel = games;
+            menu.playerMenuPanel = players;
+            if (!gameList) return;
+            new GameObject("NetworkManager").AddComponent<NetManager>();
+            var list = Engine.Child(games.gameObject, "List").AddComponent<GenerateGameNameNetwork>();
+            list.myPanel = list.gameObject;
+            list.myButton = Engine.Prefab("GameButton");
+            list.myButton.AddComponent<Button>();
+            var gaze = Engine.Child(games.gameObject, "GameListHead").AddComponent<RaycastingForNetworkGameButton>();
+            gaze.gameMenuPanel = games;
+            gaze.playerMenuPanel = players;
+            gaze.transform.rotation = Quaternion.Euler(-90, 0, 0);
+        });
+        Engine.Load("Lobby");
+        Engine.Step();
+        return menu;
+    }
+
     public static void Level()
     {
         var pickup = Box("Pickup", "Pickup", Vector3.one, true);
@@ -174,42 +214,18 @@ public class MultiplayerTests
     public void DiscoveryMenuHostsJoinsConnectsStartsAndEnds()
     {
         Play.Fresh();
-        RectTransform main = null, games = null, players = null;
-        GameObject label = null;
-        Transform head = null;
-        Engine.AddScene("Lobby", () =>
-        {
-            var discovery = new GameObject("Discovery").AddComponent<NetDiscovery>();
-            label = new GameObject("StartGameLabel");
-            label.SetActive(false);
-            new GameObject("GameManager").AddComponent<NewScript>().showButtonStartGame = label;
-            main = new GameObject("MainPanel").AddComponent<RectTransform>();
-            games = new GameObject("GamePanel").AddComponent<RectTransform>();
-            players = new GameObject("PlayerPanel").AddComponent<RectTransform>();
-            games.gameObject.SetActive(false);
-            players.gameObject.SetActive(false);
-            new GameObject("Name") { tag = "NameInputField" }.AddComponent<InputField>();
-            new GameObject("GameName") { tag = "InputField" }.AddComponent<InputField>().gameObject.AddComponent<GenerateGameName>();
-            float x = -4;
-            foreach (var tag in new[] { "HostButton", "JoinButton", "ConnectButton", "StartGameButton", "EndButton" }) Menus.Key(tag, tag, x++);
-            var menu = new GameObject("Head").AddComponent<RaycastingForMultiPlayerMenueNetwork>();
-            menu.netDiscovery = discovery;
-            menu.mainMenuPanel = main;
-            menu.gameMenuPanel = games;
-            menu.playerMenuPanel = players;
-            head = menu.transform;
-        });
+        var menu = Multiplayer.Lobby(false);
         Engine.AddScene("multiplayer_1", () => { });
-        Engine.Load("Lobby");
-        Engine.Step();
         Assert.Matches(new Regex("^Player [0-9]{1,2}$"), Play.Tagged("NameInputField").GetComponent<InputField>().text);
         Assert.Matches(new Regex("^Game[A-Z][0-9]{1,2}$"), Play.Tagged("InputField").GetComponent<InputField>().text);
 
-        Menus.Gaze(head, Play.Button("HostButton"));
-        Menus.Look(head, null);
-        Assert.True(players.gameObject.activeSelf);
-        Assert.False(main.gameObject.activeSelf);
-        Assert.True(label.activeSelf);
+        Menus.Gaze(menu.transform, Play.Button("HostButton"));
+        Menus.Look(menu.transform, null);
+        Assert.True(menu.playerMenuPanel.gameObject.activeSelf);
+        Assert.False(menu.mainMenuPanel.gameObject.activeSelf);
+        Assert.True(NewScript.me.showButtonStartGame.activeSelf);
+        Assert.True(Network.isServer);
+        Assert.Contains("Server Initializied", Engine.Log);
         var peer = new GameObject("Peer").AddComponent<Listener>();
         peer.Initialize();
         peer.StartAsClient();
@@ -217,11 +233,11 @@ public class MultiplayerTests
         Assert.Equal("HELLO", peer.heard);
 
         Play.Button("JoinButton").onClick.Invoke();
-        Assert.True(games.gameObject.activeSelf);
-        Assert.False(players.gameObject.activeSelf);
+        Assert.True(menu.gameMenuPanel.gameObject.activeSelf);
+        Assert.False(menu.playerMenuPanel.gameObject.activeSelf);
         Play.Button("ConnectButton").onClick.Invoke();
-        Assert.True(players.gameObject.activeSelf);
-        Assert.False(games.gameObject.activeSelf);
+        Assert.True(menu.playerMenuPanel.gameObject.activeSelf);
+        Assert.False(menu.gameMenuPanel.gameObject.activeSelf);
         Play.NoErrors();
 
         Play.Button("EndButton").onClick.Invoke();
@@ -235,36 +251,17 @@ public class MultiplayerTests
     public void GameListShowsOneButtonPerListedHostAndConnectsToIt()
     {
         Play.Fresh();
-        Transform panel = null;
-        RectTransform games = null, players = null;
-        Engine.AddScene("GameList", () =>
-        {
-            new GameObject("NetworkManager").AddComponent<NetManager>();
-            panel = new GameObject("Panel").transform;
-            var list = new GameObject("List").AddComponent<GenerateGameNameNetwork>();
-            list.myPanel = panel.gameObject;
-            list.myButton = Engine.Prefab("GameButton");
-            list.myButton.AddComponent<Button>();
-            Menus.Key("Connect", "ConnectButton", 0);
-            Menus.Key("Start", "StartGameButton", 2);
-            games = new GameObject("GamePanel").AddComponent<RectTransform>();
-            players = new GameObject("PlayerPanel").AddComponent<RectTransform>();
-            players.gameObject.SetActive(false);
-            var gaze = new GameObject("Head").AddComponent<RaycastingForNetworkGameButton>();
-            gaze.gameMenuPanel = games;
-            gaze.playerMenuPanel = players;
-            gaze.transform.rotation = Quaternion.Euler(-90, 0, 0);
-        });
+        var menu = Multiplayer.Lobby(true);
         Engine.AddScene("multiplayer_1", () => { });
-        MasterServer.RegisterHost("maze", "GameA");
-        MasterServer.RegisterHost("maze", "GameB");
-        Engine.Load("GameList");
+        Menus.Gaze(menu.transform, Play.Button("HostButton"));
+        Menus.Look(menu.transform, null);
+        Play.Button("JoinButton").onClick.Invoke();
         Engine.Run(0.4f);
-        Assert.Equal(2, panel.childCount);
+        Assert.Equal(1, GameObject.Find("List").transform.childCount);
 
         Play.Button("StartGameButton").onClick.Invoke();
-        Assert.True(players.gameObject.activeSelf);
-        Assert.False(games.gameObject.activeSelf);
+        Assert.True(menu.playerMenuPanel.gameObject.activeSelf);
+        Assert.False(menu.gameMenuPanel.gameObject.activeSelf);
 
         Play.Button("ConnectButton").onClick.Invoke();
         Assert.True(Network.isClient);
@@ -279,8 +276,10 @@ public class MultiplayerTests
         Play.Fresh();
         Engine.AddScene("multiplayer_1", Multiplayer.Level);
         Engine.AddScene("InterLevelMenu", () => Menus.InterLevel(false));
-        NetworkServer.Listen(7777);
-        Engine.Load("multiplayer_1");
+        var menu = Multiplayer.Lobby(false);
+        Menus.Gaze(menu.transform, Play.Button("HostButton"));
+        Menus.Look(menu.transform, Play.Button("StartGameButton"));
+        Play.Until(() => Application.loadedLevelName == "multiplayer_1", 2.1f);
         Engine.Step();
 
         Assert.Equal(2, Players.Length);
@@ -306,6 +305,11 @@ public class MultiplayerTests
         Engine.Run(1.5f);
         for (int k = 0; k < 2; k++)
             Assert.Equal(GameObject.Find("nodeDestination" + (2 * k + 1)).transform.position, opponents[k].GetComponent<NavMeshAgent>().destination);
+        opponents[1].transform.position = new Vector3(100, 0, 100);
+        opponents[1].transform.rotation = Quaternion.identity;
+        local.transform.position = new Vector3(100, 0, 103);
+        Engine.Step();
+        Assert.Equal(103, opponents[1].GetComponent<NavMeshAgent>().destination.z, 1);
 
         local.transform.position = opponents[0].transform.position;
         Engine.Step();
@@ -323,6 +327,7 @@ public class MultiplayerTests
         Engine.Step();
         Engine.Step();
         Assert.True(pickup == null);
+        Assert.Equal("1 / 1", Play.Shown<CountPickupsNetwork>());
         Assert.True(Play.Tagged("Exit").GetComponent<BoxCollider>().isTrigger);
 
         local.transform.position = GameObject.Find("LevelCompleteTrigger").transform.position;
