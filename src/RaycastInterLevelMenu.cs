@@ -29,19 +29,24 @@ public class RaycastInterLevelMenu : MonoBehaviour
     {
         if (IsRaycastHitting())
         {
+            // Moving the gaze straight to another hit object leaves the first one and restarts
+            // the timer.
+            if (hitButton && lastHit.transform != hit.transform)
+            {
+                DehighlightButton();
+                ResetTimeToLookAt();
+            }
             lastHit = hit;
             hitButton = true;
-            // The timer does not reset when the gaze moves from one hit object to another, only
-            // when the ray hits nothing.
             timeLeftToLookAt -= Time.deltaTime;
 
             HighlightButton();
 
             if (IsHighlightingTimeOver())
             {
-                // This fires on every frame after the time runs out, because the timer is not
-                // reset after a click.
+                // The timer restarts after a click, so a held gaze clicks once per highlightTime.
                 ClickOnButton();
+                ResetTimeToLookAt();
             }
         }
         else

@@ -26,6 +26,16 @@ public class RaycastingForKeyboard : MonoBehaviour
     {
         if (IsRaycastHitting())
         {
+            // Moving the gaze straight to another key leaves the previous one, as looking away
+            // does, and restarts the countdown.
+            if (hitButton && lastHit.transform != hit.transform)
+            {
+                if (currentButton != "Enter")
+                {
+                    DehighlightButton();
+                }
+                ResetTimeToLookAt();
+            }
             lastHit = hit;
             hitButton = true;
             currentButton = hit.transform.name;

@@ -27,17 +27,22 @@ public class RaycastingForMainMenu : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // The countdown only resets when the ray hits nothing; moving the gaze straight from one
-        // collider to another keeps the remaining time, so the second target can be clicked early.
         if(IsRaycastHitting()) {
+            // Moving the gaze straight from one collider to another leaves the first one and
+            // restarts the countdown for the second.
+            if(hitButton && lastHit.transform != hit.transform) {
+                DehighlightButton();
+                ResetTimeToLookAt();
+            }
             lastHit = hit;
             hitButton = true;
             timeLeftToLookAt -= Time.deltaTime;
             HighlightButton();
-            // Once the timer reaches zero it is not reset, so ClickOnButton runs again every frame
-            // for as long as the gaze stays on the target.
+            // The timer restarts after a click, so a target held in view is clicked once per
+            // highlightTime.
             if(IsHighlightingTimeOver()) {
                 ClickOnButton();
+                ResetTimeToLookAt();
             }
         }
         else {

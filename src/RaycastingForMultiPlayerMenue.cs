@@ -34,10 +34,15 @@ public class RaycastingForMultiPlayerMenue : NetworkManager
     // Update is called once per frame
     void Update()
     {
-        // Same dwell-to-click logic as the single-player menu: switching directly between
-        // colliders keeps the countdown, and it repeats the click every frame once it has expired.
+        // Same dwell-to-click logic as the single-player menu: the countdown restarts when the
+        // gaze leaves, moves to another collider or has clicked.
         if (IsRaycastHitting())
         {
+            if (hitButton && lastHit.transform != hit.transform)
+            {
+                DehighlightButton();
+                ResetTimeToLookAt();
+            }
             lastHit = hit;
             hitButton = true;
             timeLeftToLookAt -= Time.deltaTime;
@@ -45,6 +50,7 @@ public class RaycastingForMultiPlayerMenue : NetworkManager
             if (IsHighlightingTimeOver())
             {
                 ClickOnButton();
+                ResetTimeToLookAt();
             }
         }
         else

@@ -52,18 +52,22 @@ public class RaycastingForMultiPlayerMenueNetwork : MonoBehaviour
 	}
 
 	void Update () {
-		// The dwell timer keeps counting while the ray hits anything, even if the hit object
-		// changes. Enter events are re-sent every frame.
+		// The dwell timer restarts when the hit object changes, and the previous one gets its exit.
+		// Enter events are re-sent every frame.
 		if (IsRaycastHitting ()) {
+			if (hitButton && lastHit.transform != hit.transform) {
+				DehighlightButton ();
+				ResetTimeToLookAt ();
+			}
 			lastHit = hit;
 			hitButton = true;
 			timeLeftToLookAt -= Time.deltaTime;
 			HighlightButton ();
 
-			// The timer is not reset after a click, so each following frame on target clicks again
-			// until the gaze leaves.
+			// The timer restarts after a click, so a held gaze clicks once per highlightTime.
 			if (IsHighlightingTimeOver ()) {
 				ClickOnButton ();	
+				ResetTimeToLookAt ();
 			}
 				
 		} else {

@@ -37,9 +37,12 @@ public class RaycastingForNetworkGameButton : MonoBehaviour
 	}
 	
 	void Update () {
-		// The dwell keeps counting across changing hit objects, and each extra frame past the
-		// limit clicks again.
+		// The dwell restarts when the hit object changes, which gets its exit, and after each click.
 		if (IsRaycastHitting ()) {
+			if (hitButton && lastHit.transform != hit.transform) {
+				DehighlightButton ();
+				ResetTimeToLookAt ();
+			}
 			lastHit = hit;
 			hitButton = true;
 			timeLeftToLookAt -= Time.deltaTime;
@@ -47,6 +50,7 @@ public class RaycastingForNetworkGameButton : MonoBehaviour
 			
 			if (IsHighlightingTimeOver ()) {
 				ClickOnButton ();	
+				ResetTimeToLookAt ();
 			}
 			
 		} else {

@@ -27,15 +27,19 @@ public class RaycastingForSinglePlayerMenu : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // The countdown resets only when nothing is hit, and once it has expired the click fires
-        // every frame for as long as the gaze stays.
+        // The countdown restarts when the gaze leaves, moves to another collider or has clicked.
         if(IsRaycastHitting()) {
+            if(hitButton && lastHit.transform != hit.transform) {
+                DehighlightButton();
+                ResetTimeToLookAt();
+            }
             lastHit = hit;
             hitButton = true;
             timeLeftToLookAt -= Time.deltaTime;
             HighlightButton();
             if(IsHighlightingTimeOver()) {
                 ClickOnButton();
+                ResetTimeToLookAt();
             }
         }
         else {

@@ -115,8 +115,16 @@ public class MenuTests
         Engine.Step();
         Assert.Equal(1, seen.exited);
 
+        var end = Play.Button("EndButton");
+        int ends = 0;
+        end.onClick.AddListener(() => ends++);
+        Menus.Look(head, end);
+        Engine.Run(3.5f);
+        Assert.Equal(1, ends);
+
         Menus.Look(head, start);
         Engine.Run(1.9f);
+        Assert.Equal(1, end.GetComponent<Seen>().exited);
         Assert.Equal("Menu", Application.loadedLevelName);
         Engine.Run(0.2f);
         Assert.Equal("level_1", Application.loadedLevelName);
@@ -137,7 +145,11 @@ public class MenuTests
         LastLevel.setLastLevel("level_3");
         Engine.Load("InterLevelMenu");
         Seen.quit = false;
-        Menus.Gaze(head, Play.Button("EndButton"));
+        int ends = 0;
+        Play.Button("EndButton").onClick.AddListener(() => ends++);
+        Menus.Look(head, Play.Button("EndButton"));
+        Engine.Run(3.5f);
+        Assert.Equal(1, ends);
         Assert.True(Seen.quit);
         Assert.True(Engine.HasQuit);
 
@@ -215,7 +227,13 @@ public class HighscoreTests
         Button Key(string name) => dialog.transform.Cast<Transform>().Select(t => t.GetComponent<Button>()).First(b => b && b.name == name);
         var head = Play.Find<RaycastingForKeyboard>().transform;
 
-        Menus.Gaze(head, Key("A"));
+        Menus.Look(head, Key("B"));
+        Engine.Run(1.5f);
+        Menus.Look(head, Key("A"));
+        Engine.Run(1.9f);
+        Assert.Equal("", input.text);
+        Assert.Equal(1, Key("B").GetComponent<Seen>().exited);
+        Engine.Run(0.2f);
         Menus.Gaze(head, Key("B"));
         Assert.Equal("AB", input.text);
         Key("Backspace").onClick.Invoke();

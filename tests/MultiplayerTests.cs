@@ -72,6 +72,8 @@ static class Multiplayer
             var list = Engine.Child(games.gameObject, "List").AddComponent<GenerateGameNameNetwork>();
             list.myPanel = list.gameObject;
             list.myButton = Engine.Prefab("GameButton");
+            list.myButton.transform.position = new Vector3(2, 0, 5);
+            list.myButton.AddComponent<BoxCollider>().size = new Vector3(1, 1, 0.1f);
             list.myButton.AddComponent<Button>();
             var gaze = Engine.Child(games.gameObject, "GameListHead").AddComponent<RaycastingForNetworkGameButton>();
             gaze.gameMenuPanel = games;
@@ -166,9 +168,12 @@ public class MultiplayerTests
         Assert.Contains(Engine.Errors, e => e.Contains("localhost:7777"));
         Assert.Empty(Players);
 
+        int hosts = 0;
+        Play.Button("HostButton").onClick.AddListener(() => hosts++);
         Menus.Look(head, Play.Button("HostButton"));
-        Play.Until(() => Players.Length > 0, 2.1f);
+        Engine.Run(3.5f);
         Menus.Look(head, null);
+        Assert.Equal(1, hosts);
         Assert.True(NetworkServer.active);
         Assert.Equal(7777, NetworkManager.singleton.networkPort);
         var player = Players[0];
@@ -219,8 +224,17 @@ public class MultiplayerTests
         Assert.Matches(new Regex("^Player [0-9]{1,2}$"), Play.Tagged("NameInputField").GetComponent<InputField>().text);
         Assert.Matches(new Regex("^Game[A-Z][0-9]{1,2}$"), Play.Tagged("InputField").GetComponent<InputField>().text);
 
-        Menus.Gaze(menu.transform, Play.Button("HostButton"));
+        Menus.Look(menu.transform, Play.Button("ConnectButton"));
+        Engine.Run(1.5f);
+        int hosts = 0;
+        Play.Button("HostButton").onClick.AddListener(() => hosts++);
+        Menus.Look(menu.transform, Play.Button("HostButton"));
+        Engine.Run(1.9f);
+        Assert.Equal(0, hosts);
+        Assert.Equal(1, Play.Tagged("ConnectButton").GetComponent<Seen>().exited);
+        Engine.Run(1.6f);
         Menus.Look(menu.transform, null);
+        Assert.Equal(1, hosts);
         Assert.True(menu.playerMenuPanel.gameObject.activeSelf);
         Assert.False(menu.mainMenuPanel.gameObject.activeSelf);
         Assert.True(NewScript.me.showButtonStartGame.activeSelf);
@@ -258,6 +272,14 @@ public class MultiplayerTests
         Play.Button("JoinButton").onClick.Invoke();
         Engine.Run(0.4f);
         Assert.Equal(1, GameObject.Find("List").transform.childCount);
+        var game = GameObject.Find("List").transform.GetChild(0).GetComponent<Button>();
+        int clicks = 0;
+        game.onClick.AddListener(() => clicks++);
+        var gaze = Play.Find<RaycastingForNetworkGameButton>().transform;
+        Menus.Look(gaze, game);
+        Engine.Run(3.5f);
+        Menus.Look(gaze, null);
+        Assert.Equal(1, clicks);
 
         Play.Button("StartGameButton").onClick.Invoke();
         Assert.True(menu.playerMenuPanel.gameObject.activeSelf);
