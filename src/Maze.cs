@@ -563,9 +563,8 @@ public class Maze : MonoBehaviour
         }
         else
         {
-            // This backtracks through lastCells. When bakingUp reaches 0 with no unvisited
-            // neighbour, the outer loop keeps spinning on the same cell.
-            if (bakingUp > 0)
+            // This backtracks through lastCells, down to the start cell at index 0.
+            if (bakingUp >= 0)
             {
                 CurrentCell = lastCells[bakingUp];
                 bakingUp--;

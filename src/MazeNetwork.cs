@@ -462,14 +462,15 @@ public class MazeNetwork : MonoBehaviour
 			count += 1;
 		}
 
-		// With no unvisited neighbour, step back through lastCells; index 0 is never revisited.
+		// With no unvisited neighbour, step back through lastCells, down to the start cell at
+		// index 0.
 		if (count != 0) 
 		{
 			int tmp = Random.Range (0, count);
 			currentNachbar = unvisitedCell [tmp];
 			WandZerstoeren = closeWall [tmp];
 		}
-		else if (bakingUp > 0) 
+		else if (bakingUp >= 0) 
 		{
 			CurrentCell = lastCells [bakingUp];
 			bakingUp -= 1;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +49,24 @@ public class MazeTests
 
 public class MazeRuleTests
 {
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AOneRowMazeIsCarvedThrough(bool network)
+    {
+        Play.Fresh();
+        string scene = network ? "multiplayer_1" : "level_1";
+        Engine.AddScene(scene, () =>
+        {
+            if (!network) { LevelScene.Build(9, 1); return; }
+            Multiplayer.Level();
+            Play.Find<MazeNetwork>().y_size = 1;
+        });
+        Assert.True(Task.Run(() => { Engine.Load(scene); Engine.Step(); }).Wait(10000), "the carve does not end");
+        int x = network ? 10 : 9;
+        Assert.Equal(x - 1, GameObject.Find("Maze").transform.Cast<Transform>().Count(w => !w.gameObject.activeSelf));
+    }
+
     [Theory]
     [InlineData("level_1", 5, 0, 0, 0)]
     [InlineData("level_3", 10, 2, 3, 1)]
