@@ -58,7 +58,7 @@ public class AImove : MonoBehaviour {
 	Vector3 destinationPos ()
 	{
 		// Picks a ground tile at random; only its x and z are used, and y comes from the enemy.
-		int random = Random.Range (0, arraySizeGround-1);
+		int random = Random.Range (0, arraySizeGround);
 
 		// Get the x,z position of the destination Node
 		float desX = ground [random].transform.position.x;
@@ -109,10 +109,11 @@ public class AImove : MonoBehaviour {
 				transform.GetComponent <NavMeshAgent> ().destination = NodeDestination.transform.position; 
 			}
 
-			// The direction flips only when x and z exactly equal the node's. Because status is
-			// changed here, the block below can also run in the same call.
-			if (transform.position.x == NodeDestination.transform.position.x) {
-				if (transform.position.z == NodeDestination.transform.position.z) {
+			// The direction flips once x and z are within half a unit of the node's, as the agent
+			// stops near it. Because status is changed here, the block below can also run in the
+			// same call.
+			if (Mathf.Abs (transform.position.x - NodeDestination.transform.position.x) < 0.5f) {
+				if (Mathf.Abs (transform.position.z - NodeDestination.transform.position.z) < 0.5f) {
 					status = false;
 				}
 			}	
@@ -133,8 +134,8 @@ public class AImove : MonoBehaviour {
 				transform.GetComponent <NavMeshAgent> ().destination = NodeStart.transform.position;
 			}
 
-			if (transform.position.x == NodeStart.transform.position.x) {
-				if (transform.position.z == NodeStart.transform.position.z) {
+			if (Mathf.Abs (transform.position.x - NodeStart.transform.position.x) < 0.5f) {
+				if (Mathf.Abs (transform.position.z - NodeStart.transform.position.z) < 0.5f) {
 					status = true;
 				}
 			}

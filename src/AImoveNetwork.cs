@@ -12,7 +12,7 @@ public GameObject Player;		// Variable wird gefüllt mit dem Spieler
 GameObject [] opponents;	// ein Array für die Gegner um mehrere Gegner zu können
 int oppCount;
 Vector3 randomPos;				// Zufällige Position welche generiert wird 
-bool status = true;
+bool[] status;				// je Gegner: true -> zum Endpunkt, false -> zurück zum Startpunkt
 GameObject [] ground;	// ein Array für den Boden
 int arraySizeGround;
 GameObject [] wall;		// ein Array für die Wände
@@ -30,6 +30,11 @@ GameObject[] nodes;
 		opponents = GameObject.FindGameObjectsWithTag("opponent");
 		oppCount = opponents.GetLength(0);
 		print("oppCount =" + oppCount);
+		status = new bool[oppCount];
+		for(int i = 0; i < oppCount; i++)
+		{
+			status[i] = true;
+		}
 
 		// wir suchen in unserer Scene alle Gegenstände mit dem Tag -> "Wall"
 		wall = GameObject.FindGameObjectsWithTag("Wall");
@@ -69,7 +74,7 @@ GameObject[] nodes;
 	Vector3 destinationPos()
 	{
 		// es wird eine zufällige zahl zwischen 0 und arraySizeGround-1 gezogen
-		int randomGround = Random.Range(0, (arraySizeGround - 1));
+		int randomGround = Random.Range(0, arraySizeGround);
 		float randomPosX = ground[randomGround].transform.position.x;
         float randomPosZ = ground[randomGround].transform.position.z;
 		print("randomPosX: " + randomPosX);
@@ -100,9 +105,9 @@ GameObject[] nodes;
         yield return new WaitForSeconds(waitTime);
         
 		// wenn die Route von Start- zu Endpunkt angelaufen wird
-        if(status == true)
+        for(int i = 0; i < oppCount; i++)
         {
-			for(int i = 0; i < oppCount; i++)
+			if(status[i] == true)
 			{
 				lookDirection = new Ray(opponents[i].transform.position, opponents[i].transform.TransformDirection(Vector3.forward));
 				// seeOpp still holds the previous raycast hit, so the cyan line shows the last
@@ -124,19 +129,20 @@ GameObject[] nodes;
 					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Node.transform.position;
 				}
 
-				// die Gegner-Position + Destinationnode-Position werden verglichen
-				if(opponents[i].transform.position.x == Node.transform.position.x && opponents[i].transform.position.z == Node.transform.position.z)
+				// die Gegner-Position + Destinationnode-Position werden verglichen (auf eine halbe
+				// Einheit genau, da der Agent nur nahe am Node anhält)
+				if(Mathf.Abs(opponents[i].transform.position.x - Node.transform.position.x) < 0.5f && Mathf.Abs(opponents[i].transform.position.z - Node.transform.position.z) < 0.5f)
 				{
 
-					status = false;		// das Node wird geändert -> wird ein anderes Node angelaufen
+					status[i] = false;		// das Node wird geändert -> wird ein anderes Node angelaufen
 				};            
 			}
         }
 
 		// die Gegner sollen die Route auch wieder zurücklaufen 
-		if(status == false)
+		for(int i = 0; i < oppCount; i++)
 		{
-			for(int i = 0; i < oppCount; i++)
+			if(status[i] == false)
 			{
 				lookDirection = new Ray(opponents[i].transform.position, opponents[i].transform.TransformDirection(Vector3.forward));
 				Debug.DrawLine(opponents[i].transform.position, seeOpp.point, Color.cyan);
@@ -155,9 +161,9 @@ GameObject[] nodes;
 				}
 
 				// die Gegner-Position + Destinationnode-Position werden verglichen
-				if(opponents[i].transform.position.x == Node.transform.position.x && opponents[i].transform.position.z == Node.transform.position.z)
+				if(Mathf.Abs(opponents[i].transform.position.x - Node.transform.position.x) < 0.5f && Mathf.Abs(opponents[i].transform.position.z - Node.transform.position.z) < 0.5f)
 				{
-					status = true;		// das Node wird geändert -> wird ein anderes Node angelaufen
+					status[i] = true;		// das Node wird geändert -> wird ein anderes Node angelaufen
 				};	
 			}
 		}

@@ -236,9 +236,8 @@ public class Maze : MonoBehaviour
 
         for (int i = 0; i < amountOpponents; i++)
         {
-            // The integer overload excludes the maximum, so the last ground tile is never picked.
-            // With zero ground tiles, index 0 throws.
-            int getRandomNumber = Random.Range(0, (arraySizeGround - 1));
+            // Any ground tile can be picked. With zero ground tiles, index 0 throws.
+            int getRandomNumber = Random.Range(0, arraySizeGround);
             float randomPosX = ground[getRandomNumber].transform.position.x;
             float randomPosZ = ground[getRandomNumber].transform.position.z;
             print("randomPosX: " + randomPosX);
@@ -321,7 +320,7 @@ public class Maze : MonoBehaviour
         {
             // Dark ways may land on the same tile as each other or as an opponent, because no
             // spacing check is made.
-            int getRandomNumber = Random.Range(0, (arraySizeGround - 1));
+            int getRandomNumber = Random.Range(0, arraySizeGround);
             float randomPosX = ground[getRandomNumber].transform.position.x;
             float randomPosZ = ground[getRandomNumber].transform.position.z;
             print("randomPosX: " + randomPosX);

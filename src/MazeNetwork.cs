@@ -195,7 +195,7 @@ public class MazeNetwork : MonoBehaviour
 
 		for (int i = 0; i < siAnzahlGegner; i++)
 		{
-			int randomField = Random.Range (0, arraySizeGround-1);
+			int randomField = Random.Range (0, arraySizeGround);
 			float randomFieldPosX = ground [randomField].transform.position.x;
 			float randomFieldPosZ = ground [randomField].transform.position.z;
 			print ("randomPosX: " + randomFieldPosX);

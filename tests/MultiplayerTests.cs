@@ -327,6 +327,10 @@ public class MultiplayerTests
         Engine.Run(1.5f);
         for (int k = 0; k < 2; k++)
             Assert.Equal(GameObject.Find("nodeDestination" + (2 * k + 1)).transform.position, opponents[k].GetComponent<NavMeshAgent>().destination);
+        opponents[0].transform.position = GameObject.Find("nodeDestination1").transform.position;
+        Engine.Step();
+        Assert.Equal(GameObject.Find("nodeStart0").transform.position, opponents[0].GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(GameObject.Find("nodeDestination3").transform.position, opponents[1].GetComponent<NavMeshAgent>().destination);
         opponents[1].transform.position = new Vector3(100, 0, 100);
         opponents[1].transform.rotation = Quaternion.identity;
         local.transform.position = new Vector3(100, 0, 103);
