@@ -65,11 +65,12 @@ public class WandAnimationNetwork : NetworkBehaviour {
     }
 
     private void Update() {
-        // While isDown is true, a new MoveUp coroutine is started every frame until one of them
-        // sets isDown back to false.
+        // Once the wall is down, one MoveUp coroutine brings it back; isDown is cleared at once so
+        // no further one starts.
         if (isDown == true) {                           // Sonst Endlosschleife wenn Animation beendet
 
             // nach vorgegebene Ziet Wand wieder herholen
+            isDown = false;
             StartCoroutine(MoveUp());
         } else {
         }
@@ -94,8 +95,6 @@ public class WandAnimationNetwork : NetworkBehaviour {
             }
             yield return null;
         }
-        // MoveUp runs straight after lowering, so the wall rises again without waiting.
-        yield return StartCoroutine(MoveUp());
     }
 
     IEnumerator MoveUp() {                                                                      // Coroutine Wand wieder nach oben bewegen

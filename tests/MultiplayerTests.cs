@@ -347,7 +347,9 @@ public class MultiplayerTests
         var lever = (GameObject)Object.Instantiate(Play.Find<MazeNetwork>().Schalter, MazeNetwork.getSchalterPos(), Quaternion.identity);
         Engine.Step();
         local.transform.position = lever.transform.position;
-        Play.Until(() => wall.transform.position.y < -4.9f, 20);
+        Play.Until(() => wall.transform.position.y < -4.98f, 20);
+        Engine.Run(2);
+        Assert.InRange(wall.transform.position.y, -4.5f, -3f);
 
         local.transform.position = pickup.transform.position;
         Engine.Step();
