@@ -38,11 +38,6 @@ public class StickOnObject : MonoBehaviour {
         movementVector.y = keepOwnPositionY ? this.transform.position.y : objectToStickOn.position.y;
         movementVector.x = keepOwnPositionX ? this.transform.position.x : objectToStickOn.position.x;
         movementVector.z = keepOwnPositionZ ? this.transform.position.z : objectToStickOn.position.z;
-        // These three lines overwrite the ones above, so the keepOwnPosition flags have no effect:
-        // x and z always follow the target and y is always 0.
-        movementVector.y = 0;
-        movementVector.x = objectToStickOn.position.x;
-        movementVector.z = objectToStickOn.position.z;
     }
 
     // Determines which axis will be left unchanged

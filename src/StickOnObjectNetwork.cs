@@ -44,14 +44,11 @@ public class StickOnObjectNetwork : NetworkBehaviour
 		movementVector.x = objectToStickOnLeft.position.x;
 		movementVector.z = objectToStickOnLeft.position.z;
 
-        // The final position takes x and z from the right target, and y from the right target
-        // unless keepOwnPositionY is set.
+        // The final position takes each axis from the right target unless its keepOwnPosition
+        // flag is set.
         movementVector.y = keepOwnPositionY ? transform.position.y : objectToStickOnRight.position.y;
         movementVector.x = keepOwnPositionX ? transform.position.x : objectToStickOnRight.position.x;
         movementVector.z = keepOwnPositionZ ? transform.position.z : objectToStickOnRight.position.z;
-
-        movementVector.x = objectToStickOnRight.position.x;
-        movementVector.z = objectToStickOnRight.position.z;
 
     }
 

@@ -27,6 +27,8 @@ public class HelperTests
             var stick = new GameObject("Body").AddComponent<StickOnObject>();
             stick.objectToStickOn = target;
             stick.yawWithObject = true;
+            stick.keepOwnPositionY = true;
+            stick.transform.position = new Vector3(0, 1, 0);
             follower = stick.transform;
 
             beam = new GameObject("Laser").AddComponent<LineRenderer>();
@@ -52,7 +54,7 @@ public class HelperTests
         Assert.Equal(guiHeight, gui.transform.position.y);
         Assert.False(gui.enabled);
         Assert.True(success.enabled);
-        Assert.Equal(new Vector3(3, 0, 5), follower.position);
+        Assert.Equal(new Vector3(3, 1, 5), follower.position);
         Assert.Equal(30f, follower.localEulerAngles.y, 3);
         Assert.Equal(0f, follower.localEulerAngles.x, 3);
         Assert.Equal(new Vector3(0, 0, 9.5f), beam.GetPosition(1));
@@ -64,7 +66,7 @@ public class HelperTests
         target.position = new Vector3(-1, 2, -3);
         Engine.Run(0.5f);
         Assert.Equal(new Vector3(0, 0, 5000), beam.GetPosition(1));
-        Assert.Equal(new Vector3(-1, 0, -3), follower.position);
+        Assert.Equal(new Vector3(-1, 1, -3), follower.position);
         Assert.Equal(90f + 0.02f * 180, spinner.localEulerAngles.y, 2);
 
         Engine.Run(2.5f);

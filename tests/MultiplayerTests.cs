@@ -323,6 +323,13 @@ public class MultiplayerTests
         Assert.Equal(here.z + 2, local.transform.position.z, 3);
         Assert.Equal(there, other.transform.position);
         Assert.Equal("00:00:01", Play.Shown<TimerNetwork>());
+        var body = Play.Find<StickOnObjectNetwork>();
+        body.objectToStickOnRight.position = new Vector3(5, 1, 7);
+        Engine.Step();
+        body.keepOwnPositionX = true;
+        body.objectToStickOnRight.position = new Vector3(8, 1, 9);
+        Engine.Step();
+        Assert.Equal(new Vector3(5, 1, 9), body.transform.position);
 
         Engine.Run(1.5f);
         for (int k = 0; k < 2; k++)
