@@ -14,8 +14,8 @@ public class Pickupable : MonoBehaviour
         // Subscribing here makes any OnPickup raise destroy this object after the other handlers
         // run, as long as DestroyThis was added first.
         this.OnPickup += DestroyThis;
-        // This finds one object with the Pickup tag, which is not necessarily this one.
-        pickup = GameObject.FindGameObjectWithTag("Pickup");
+        // The pickup that is carried in multiplayer is this one.
+        pickup = gameObject;
         playerAnchor = GameObject.Find("PlayerAnchor");
         pickupScript = GameObject.FindGameObjectWithTag("PickupContent").GetComponent<CountPickups>();
     }
@@ -35,7 +35,7 @@ public class Pickupable : MonoBehaviour
 				pickup.transform.parent = playerAnchor.transform;
 				pickup.GetComponent<Spinning>().enabled = true;
 				pickup.GetComponent<Pickupable>().enabled = true;
-				pickup.transform.position = new Vector3(0, 2, 0);
+				pickup.transform.localPosition = new Vector3(0, 2, 0);
 
                 //adds the pickup to the list and subscribes to events
                 pickupScript.totalPickupables = 1;

@@ -133,6 +133,7 @@ namespace UnityEngine
             get => parentTransform == null ? localPos : parentTransform.position + parentTransform.rotation * localPos;
             set => localPos = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position);
         }
+        public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion rotation
         {
             get => parentTransform == null ? localRot : parentTransform.rotation * localRot;

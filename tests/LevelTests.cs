@@ -77,13 +77,17 @@ public class LevelTests
     public void InAMultiplayerSceneThePickupIsCarriedOnThePlayerAnchor()
     {
         Play.Fresh();
-        Engine.AddScene("multiplayer_1", () => LevelScene.Build(5, 4));
-        Engine.Load("multiplayer_1");
+        Engine.AddScene("multiplayer_2", () => LevelScene.Build(5, 4));
+        Engine.Load("multiplayer_2");
         Engine.Step();
-        var pickup = Play.Tagged("Pickup");
-        Touch(pickup);
-        Assert.True(pickup != null);
-        Assert.Equal(GameObject.Find("PlayerAnchor").transform, pickup.transform.parent);
+        var pickups = GameObject.FindGameObjectsWithTag("Pickup");
+        Vector3 other = pickups[0].transform.position;
+        Touch(pickups[1]);
+        var anchor = GameObject.Find("PlayerAnchor").transform;
+        Assert.True(pickups[1] != null);
+        Assert.Equal(anchor, pickups[1].transform.parent);
+        Assert.Equal(anchor.position + new Vector3(0, 2, 0), pickups[1].transform.position);
+        Assert.Equal(other, pickups[0].transform.position);
         Play.NoErrors();
     }
 
