@@ -134,6 +134,9 @@ public class health : MonoBehaviour {
 				//reset health display
 				UpdateText();
 				
+				// No further contact counts during the red screen and the 5 s after it.
+				invisible = true;
+				
 				yield return new WaitForSeconds(3);
 				
 				redScreen.SetActive(false);
@@ -141,8 +144,6 @@ public class health : MonoBehaviour {
 				infoScript.ShowMessage("NEXT TRY!", true);
 				
 				transform.GetComponent<PlayerControllerScript>().walkSpeed = originalSpeed;
-				
-				invisible = true;
 				
 				StartCoroutine(changeVisibleAfter5Seconds());
 			}

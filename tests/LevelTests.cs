@@ -168,6 +168,8 @@ public class LevelTests
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Pickup").Length);
         Assert.Contains(GameObject.FindGameObjectsWithTag("Pickup"), p => p.transform.position == pickupPlace);
         Assert.Equal("0 / 2", Play.Shown<CountPickups>());
+        Touch(opponent);
+        Assert.Equal(2, lives.healthPoints);
         Engine.Run(3);
         Assert.False(red.activeSelf);
         Assert.Equal("NEXT TRY!", Message);
