@@ -108,6 +108,9 @@ public class Highscore : MonoBehaviour
 			dbcmd = dbConn.CreateCommand();
 			dbcmd.CommandText = sqlQuery;
 			reader = dbcmd.ExecuteReader();
+			// ConnectDB opens the connection that is used from here on.
+			reader.Close();
+			dbConn.Close();
 		} catch (Exception e) {
 			UnityEngine.Debug.Log(e);
 			return false;

@@ -114,6 +114,9 @@ public class HighscoreNetwork : NetworkBehaviour
             dbcmd = dbconn.CreateCommand();
             dbcmd.CommandText = createHighscoreTable;
             reader = dbcmd.ExecuteReader();
+            // ConnectDB opens the connection that is used from here on.
+            reader.Close();
+            dbconn.Close();
         }
         catch (Exception e)
         {

@@ -109,7 +109,8 @@ public class InfoPanel : MonoBehaviour
         // timed hide below would fail.
         Show();
         InvokeOnShowMessageEvent(message);
-        // An earlier timed hide that is still running can close a lasting message shown after it.
+        // A new message ends an earlier timed hide, so that one cannot close it.
+        StopAllCoroutines();
         if(isHidingAfterwards)StartCoroutine(HideAfterTime());
     }
 

@@ -101,6 +101,8 @@ public class InfoPanelNetwork : NetworkBehaviour
         // inactive GameObject.
         Show();
         InvokeOnShowMessageEvent(message);
+        // A new message ends an earlier timed hide, so that one cannot close it.
+        StopAllCoroutines();
         if (isHidingAfterwards)
         {
             StartCoroutine(HideAfterTime());

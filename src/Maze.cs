@@ -70,6 +70,12 @@ public class Maze : MonoBehaviour
 
     void Start()
     {
+        // The seed is applied before anything is drawn, so it sets the whole layout.
+        if (seeding != 0)
+        {
+            Random.seed = seeding;
+        }
+
         // Walls must exist before the tag lookups below, and CreateWalls also sets initialPos,
         // which CreateGroundTiles reads.
         CreateWalls();
@@ -87,13 +93,6 @@ public class Maze : MonoBehaviour
         CreatePickups();
         CreateSwitches();
         createDarkWays();
-
-        // The seed is only applied after the maze and all objects have been placed, so it does not
-        // affect this layout.
-        if (seeding != 0)
-        {
-            Random.seed = seeding;
-        }
     }
 
     private void CreateSwitches()

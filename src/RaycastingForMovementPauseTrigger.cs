@@ -22,6 +22,8 @@ public class RaycastingForMovementPauseTrigger : MonoBehaviour {
     private bool minimapAllowed;
     private bool pauseAllowed;
     private Camera[] minimapCameras = new Camera[2]; 
+    private Coroutine hideTimer;
+    private Coroutine speedTimer;
 
     //turns minimap cam on after 10 seconds
     IEnumerator activateMinimap() {
@@ -161,9 +163,12 @@ public class RaycastingForMovementPauseTrigger : MonoBehaviour {
             {
                 opp.layer = 0;
             }
-            // Each press starts another hide timer, and earlier timers can hide the opponents
-            // again before the latest 10 seconds are up.
-            StartCoroutine(hideOpponentsFromMinimap());
+            // Each press restarts the hide timer, so the opponents show for 10 seconds from the
+            // latest one.
+            if (hideTimer != null) {
+                StopCoroutine(hideTimer);
+            }
+            hideTimer = StartCoroutine(hideOpponentsFromMinimap());
             slowDown = true;
         }
     }
@@ -187,7 +192,11 @@ public class RaycastingForMovementPauseTrigger : MonoBehaviour {
         if (slowDown) {
             // Example: a walkSpeed of 6 becomes 3 until resetSpeed runs.
             this.GetComponent<PlayerControllerScript>().walkSpeed = originalSpeed*0.5f;
-            StartCoroutine(resetSpeed());
+            // A restart within the 10 seconds restarts them instead of adding another reset.
+            if (speedTimer != null) {
+                StopCoroutine(speedTimer);
+            }
+            speedTimer = StartCoroutine(resetSpeed());
         }
     }
 

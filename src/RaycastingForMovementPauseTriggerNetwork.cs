@@ -28,6 +28,9 @@ public class RaycastingForMovementPauseTriggerNetwork : MonoBehaviour
 
 	private GameObject[] oponents;
 
+	private Coroutine hideTimer;
+	private Coroutine speedTimer;
+
 	/// <summary>
 	/// The minimap stays unavailable for the first 10 seconds after Start. Pausing earlier shows no
 	/// minimap.
@@ -140,7 +143,10 @@ public class RaycastingForMovementPauseTriggerNetwork : MonoBehaviour
 		if (Input.GetKeyDown (KeyCode.O) || DInput.magnet_trigger == 1 ) {
 			foreach (GameObject o in oponents)
 				o.layer = 0;
-			StartCoroutine (hideOponentsFromMinimap ());
+			// A new reveal restarts the 10 seconds instead of adding another hide timer.
+			if (hideTimer != null)
+				StopCoroutine (hideTimer);
+			hideTimer = StartCoroutine (hideOponentsFromMinimap ());
 			slowDown = true;
 		}
 	}
@@ -164,7 +170,10 @@ public class RaycastingForMovementPauseTriggerNetwork : MonoBehaviour
 		// read in Start.
 		if (slowDown) {
 			GetComponentInParent<PlayerControllerScriptNetwork>().walkSpeed = originalSpeed * 0.5f;
-			StartCoroutine (resetSpeed ());
+			// A restart within the 10 seconds restarts them instead of adding another reset.
+			if (speedTimer != null)
+				StopCoroutine (speedTimer);
+			speedTimer = StartCoroutine (resetSpeed ());
 		}
 	}
 

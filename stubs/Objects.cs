@@ -196,6 +196,9 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
+        public void StopAllCoroutines() { foreach (var c in Engine.routines) if (c.owner == this) c.done = true; }
+
         public static void print(object message) => Debug.Log(message);
     }
 
