@@ -276,8 +276,12 @@ public class MultiplayerTests
         int clicks = 0;
         game.onClick.AddListener(() => clicks++);
         var gaze = Play.Find<RaycastingForNetworkGameButton>().transform;
+        Menus.Look(gaze, Play.Button("JoinButton"));
+        Engine.Run(1.5f);
         Menus.Look(gaze, game);
-        Engine.Run(3.5f);
+        Engine.Run(1.9f);
+        Assert.Equal(0, clicks);
+        Engine.Run(1.6f);
         Menus.Look(gaze, null);
         Assert.Equal(1, clicks);
 
@@ -334,10 +338,10 @@ public class MultiplayerTests
         Engine.Run(1.5f);
         for (int k = 0; k < 2; k++)
             Assert.Equal(GameObject.Find("nodeDestination" + (2 * k + 1)).transform.position, opponents[k].GetComponent<NavMeshAgent>().destination);
-        opponents[0].transform.position = GameObject.Find("nodeDestination1").transform.position;
+        opponents[1].transform.position = GameObject.Find("nodeDestination3").transform.position;
         Engine.Step();
-        Assert.Equal(GameObject.Find("nodeStart0").transform.position, opponents[0].GetComponent<NavMeshAgent>().destination);
-        Assert.Equal(GameObject.Find("nodeDestination3").transform.position, opponents[1].GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(GameObject.Find("nodeStart2").transform.position, opponents[1].GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(GameObject.Find("nodeDestination1").transform.position, opponents[0].GetComponent<NavMeshAgent>().destination);
         opponents[1].transform.position = new Vector3(100, 0, 100);
         opponents[1].transform.rotation = Quaternion.identity;
         local.transform.position = new Vector3(100, 0, 103);
