@@ -88,7 +88,7 @@ public class Highscore : MonoBehaviour
 	private bool ConnectDB()
 	{
 		try{
-			dbConn = (IDbConnection) new SqliteConnection("URI=file:"+conn);
+			dbConn = new SqliteConnection("URI=file:"+conn);
 			dbConn.Open();
 			dbcmd = dbConn.CreateCommand();
 		} catch (Exception e){
@@ -102,7 +102,7 @@ public class Highscore : MonoBehaviour
 	private bool CreateTable()
 	{
       	string sqlQuery = "CREATE TABLE \"highscore\" (`ID`	INTEGER PRIMARY KEY AUTOINCREMENT, `Name`	TEXT,`Hour`	INTEGER NOT NULL DEFAULT 00,`Min`	INTEGER NOT NULL DEFAULT 00,`Sec`	INTEGER NOT NULL DEFAULT 00,`Level`	INTEGER NOT NULL)" ;
-		dbConn = (IDbConnection) new SqliteConnection("URI=file:"+conn);
+		dbConn = new SqliteConnection("URI=file:"+conn);
 		dbConn.Open();
       	try{
 			dbcmd = dbConn.CreateCommand();

@@ -85,7 +85,7 @@ public class HighscoreNetwork : NetworkBehaviour
     {
         try
         {
-            dbconn = (IDbConnection)new SqliteConnection("URI=file:" + conn);
+            dbconn = new SqliteConnection("URI=file:" + conn);
             dbconn.Open();
             dbcmd = dbconn.CreateCommand();
         }
@@ -106,7 +106,7 @@ public class HighscoreNetwork : NetworkBehaviour
         // exists.
         createHighscoreTable = "CREATE TABLE \"highscore\" (`ID`\tINTEGER PRIMARY KEY AUTOINCREMENT, `Name`\tTEXT,`Hour`\tINTEGER NOT NULL DEFAULT 00,`Min`\tINTEGER NOT NULL DEFAULT 00,`Sec`\tINTEGER NOT NULL DEFAULT 00,`Level`\tINTEGER NOT NULL)";
 
-        dbconn = (IDbConnection)new SqliteConnection("URI=file:" + conn);
+        dbconn = new SqliteConnection("URI=file:" + conn);
         dbconn.Open();
 
         try

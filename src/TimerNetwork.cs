@@ -91,10 +91,10 @@ public class TimerNetwork : NetworkBehaviour {
         timePassed = (int)Time.timeSinceLevelLoad - timerDelay;
 
         // Example: 3725 s gives 5 s, then 62 min gives 2 min and 1 h, shown as "01:02:05".
-        secondsPassed = (int)timePassed % 60;
+        secondsPassed = timePassed % 60;
         timePassed /= 60;
-        minutesPassed = (int)timePassed % 60;
-        hoursPassed = (int)timePassed / 60;
+        minutesPassed = timePassed % 60;
+        hoursPassed = timePassed / 60;
         timerString = string.Format("{0:00}", hoursPassed) + ":" + string.Format("{0:00}", minutesPassed) + ":" + string.Format("{0:00}", secondsPassed);
     }
 

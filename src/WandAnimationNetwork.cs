@@ -89,7 +89,7 @@ public class WandAnimationNetwork : NetworkBehaviour {
             // speed depends on frame rate. The target is never reached exactly, hence the 0.01
             // tolerance. From 0 to -5 this takes about 618 frames.
             Durchgang.transform.position = Vector3.Lerp(Durchgang.transform.position, newPosition, timeSinceStarted);
-            if (Durchgang.transform.position.y <= (newPosition.y + (float)0.01)) {
+            if (Durchgang.transform.position.y <= newPosition.y + 0.01f) {
                 isDown = true;
                 break;
             }
@@ -105,7 +105,7 @@ public class WandAnimationNetwork : NetworkBehaviour {
         while (true) {
             newPosition = new Vector3(Durchgang.transform.position.x, 0f, Durchgang.transform.position.z);
             Durchgang.transform.position = Vector3.Lerp(Durchgang.transform.position, newPosition, timeSinceStarted);
-            if (Durchgang.transform.position.y >= (newPosition.y - (float)0.01)) {
+            if (Durchgang.transform.position.y >= newPosition.y - 0.01f) {
                 isDown = false;
                 break;
             }
