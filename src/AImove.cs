@@ -103,8 +103,7 @@ public class AImove : MonoBehaviour {
 				transform.GetComponent <NavMeshAgent> ().destination = seeOpp.transform.position;
 			}
 			else {
-				string name = "nodeDestination_" + gameObject.name;
-				NodeDestination = GameObject.Find (name);
+				NodeDestination = GameObject.Find ("nodeDestination_" + gameObject.name);
 				transform.GetComponent <NavMeshAgent> ().speed = 3.0f;
 				transform.GetComponent <NavMeshAgent> ().destination = NodeDestination.transform.position; 
 			}
@@ -128,8 +127,7 @@ public class AImove : MonoBehaviour {
 				transform.GetComponent <NavMeshAgent> ().speed = 3.6f;
 				transform.GetComponent <NavMeshAgent> ().destination = seeOpp.transform.position;
 			} else {
-				string name = "nodeStart_" + gameObject.name;
-				NodeStart = GameObject.Find (name);
+				NodeStart = GameObject.Find ("nodeStart_" + gameObject.name);
 				transform.GetComponent <NavMeshAgent> ().speed = 3.0f;
 				transform.GetComponent <NavMeshAgent> ().destination = NodeStart.transform.position;
 			}

@@ -123,8 +123,7 @@ GameObject[] nodes;
 				}
 				else
 				{
-					string s = ("nodeDestination" + (2 * i + 1));
-					Node = GameObject.Find(s);
+					Node = GameObject.Find("nodeDestination" + (2 * i + 1));
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3f;
 					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Node.transform.position;
 				}
@@ -154,8 +153,7 @@ GameObject[] nodes;
 				}
 				else
 				{
-					string s = ("nodeStart" + (2 * i));
-					Node = GameObject.Find(s);
+					Node = GameObject.Find("nodeStart" + (2 * i));
 					opponents[i].transform.GetComponent<NavMeshAgent>().speed = 3f;
 					opponents[i].transform.GetComponent<NavMeshAgent>().destination = Node.transform.position;
 				}
@@ -184,8 +182,7 @@ GameObject[] nodes;
 	 public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
 		// Returning false tells UNet nothing was written.
-		bool serializedSomething = false;
-        return serializedSomething;
+        return false;
     }
 
 	 public override void OnDeserialize(NetworkReader reader, bool initialState)
