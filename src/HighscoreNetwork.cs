@@ -251,7 +251,7 @@ public class HighscoreNetwork : NetworkBehaviour
             printAllEntries();
 
             // check if highscore table has less than 10 entries OR achieved time is better than the 10th place
-            if (dbEntries < 10 || AearlierThanB(currentHours, currentMins, currentSecs, last_hours, last_minutes, last_seconds))
+            if (dbEntries < MAX_ENTRIES || AearlierThanB(currentHours, currentMins, currentSecs, last_hours, last_minutes, last_seconds))
             {
                 highscoreEnter.SetActive(true);
             }
