@@ -15,7 +15,7 @@ public class Highscore : MonoBehaviour
 
 	public GameObject highscoreEnter;
 
-	private string conn;
+	private string dbPath;
 	private IDbConnection dbConn; // Holding the SQLite Database Connection
 	private IDataReader reader;
 	private IDbCommand dbcmd;
@@ -74,10 +74,10 @@ public class Highscore : MonoBehaviour
 	private bool AearlierThanB(int hour_a, int min_a, int sec_a, int hour_b, int min_b, int sec_b)
 	{
 		// The sum is in hours: 1:30:00 gives 1.5. Only the order of the two values matters.
-		double seconds_a = hour_a + min_a/60.0 + sec_a/3600.0;
-		double seconds_b = hour_b + min_b/60.0 + sec_b/3600.0;
+		double hours_a = hour_a + min_a/60.0 + sec_a/3600.0;
+		double hours_b = hour_b + min_b/60.0 + sec_b/3600.0;
 
-		if (seconds_a < seconds_b){
+		if (hours_a < hours_b){
 		return true;
 		} else {
 		return false;
@@ -88,7 +88,7 @@ public class Highscore : MonoBehaviour
 	private bool ConnectDB()
 	{
 		try{
-			dbConn = new SqliteConnection("URI=file:"+conn);
+			dbConn = new SqliteConnection("URI=file:"+dbPath);
 			dbConn.Open();
 			dbcmd = dbConn.CreateCommand();
 		} catch (Exception e){
@@ -102,7 +102,7 @@ public class Highscore : MonoBehaviour
 	private bool CreateTable()
 	{
       	string sqlQuery = "CREATE TABLE \"highscore\" (`ID`	INTEGER PRIMARY KEY AUTOINCREMENT, `Name`	TEXT,`Hour`	INTEGER NOT NULL DEFAULT 00,`Min`	INTEGER NOT NULL DEFAULT 00,`Sec`	INTEGER NOT NULL DEFAULT 00,`Level`	INTEGER NOT NULL)" ;
-		dbConn = new SqliteConnection("URI=file:"+conn);
+		dbConn = new SqliteConnection("URI=file:"+dbPath);
 		dbConn.Open();
       	try{
 			dbcmd = dbConn.CreateCommand();
@@ -193,7 +193,7 @@ public class Highscore : MonoBehaviour
 		nameText = GameObject.FindGameObjectWithTag("ScoreBoardName").GetComponent<Text> ();
 		timeText = GameObject.FindGameObjectWithTag("ScoreBoardTime").GetComponent<Text> ();
 
-		conn = Application.persistentDataPath + "/highscore.s3db";
+		dbPath = Application.persistentDataPath + "/highscore.s3db";
 		name = string.Empty;
 
 		if (LastLevel.getLastLevel() == null) {
@@ -224,9 +224,9 @@ public class Highscore : MonoBehaviour
 		UnityEngine.Debug.Log("Hours: " + currentHours + " Mins: " + currentMins + " Secs: " + currentSecs);
 
 		
-		UnityEngine.Debug.Log("Path: " + conn);
+		UnityEngine.Debug.Log("Path: " + dbPath);
 		UnityEngine.Debug.Log("Operating System: " + Environment.OSVersion.ToString());
-		if (File.Exists(conn)) {
+		if (File.Exists(dbPath)) {
 			if (ConnectDB()) {
 				UnityEngine.Debug.Log("Succesfully connected to the DB!");
 			}
@@ -247,7 +247,7 @@ public class Highscore : MonoBehaviour
 		else {
 			UnityEngine.Debug.Log("File does not exist! Creating it now!");
 			// The using block closes the file handle before SQLite opens the file.
-			using (File.Create (conn)) { };
+			using (File.Create (dbPath)) { };
 			if (CreateTable()) {
 				UnityEngine.Debug.Log("Table 'highscore' successfuly created!");
 			}

@@ -18,7 +18,7 @@ public class HighscoreNetwork : NetworkBehaviour
     UnityEngine.UI.Text timeText;
     public GameObject highscoreEnter;
 
-    string conn;
+    string dbPath;
     IDbConnection dbconn;
     IDataReader reader;
     IDbCommand dbcmd;
@@ -85,7 +85,7 @@ public class HighscoreNetwork : NetworkBehaviour
     {
         try
         {
-            dbconn = new SqliteConnection("URI=file:" + conn);
+            dbconn = new SqliteConnection("URI=file:" + dbPath);
             dbconn.Open();
             dbcmd = dbconn.CreateCommand();
         }
@@ -106,7 +106,7 @@ public class HighscoreNetwork : NetworkBehaviour
         // exists.
         createHighscoreTable = "CREATE TABLE \"highscore\" (`ID`\tINTEGER PRIMARY KEY AUTOINCREMENT, `Name`\tTEXT,`Hour`\tINTEGER NOT NULL DEFAULT 00,`Min`\tINTEGER NOT NULL DEFAULT 00,`Sec`\tINTEGER NOT NULL DEFAULT 00,`Level`\tINTEGER NOT NULL)";
 
-        dbconn = new SqliteConnection("URI=file:" + conn);
+        dbconn = new SqliteConnection("URI=file:" + dbPath);
         dbconn.Open();
 
         try
@@ -199,7 +199,7 @@ public class HighscoreNetwork : NetworkBehaviour
         timeText = GameObject.FindGameObjectWithTag("ScoreBoardTime").GetComponent<UnityEngine.UI.Text>();
 
         // path to the db
-        conn = Application.persistentDataPath + "/highscore.s3db";
+        dbPath = Application.persistentDataPath + "/highscore.s3db";
         // The name stays empty until setName is called. writeDBEntry stores whatever name is set.
         name = string.Empty;
 
@@ -234,11 +234,11 @@ public class HighscoreNetwork : NetworkBehaviour
         Debug.Log("Hours: " + currentHours + " Mins: " + currentMins + " Secs: " + currentSecs);
 
         // just for debug
-        Debug.Log("Path: " + conn);
+        Debug.Log("Path: " + dbPath);
         Debug.Log("Operating System: " + Environment.OSVersion.ToString());
 
         // handles .s3db file and table creation if neccessary
-        if (File.Exists(conn))
+        if (File.Exists(dbPath))
         {
             if (ConnectDB())
             {
@@ -263,7 +263,7 @@ public class HighscoreNetwork : NetworkBehaviour
             Debug.Log("File does not exist! Creating it now!");
             // File.Create returns an open stream, and disposing it releases the file before SQLite
             // opens it.
-            using (File.Create(conn))
+            using (File.Create(dbPath))
             {
 
             }

@@ -236,9 +236,9 @@ public class Maze : MonoBehaviour
         for (int i = 0; i < amountOpponents; i++)
         {
             // Any ground tile can be picked. With zero ground tiles, index 0 throws.
-            int getRandomNumber = Random.Range(0, arraySizeGround);
-            float randomPosX = ground[getRandomNumber].transform.position.x;
-            float randomPosZ = ground[getRandomNumber].transform.position.z;
+            int randomGround = Random.Range(0, arraySizeGround);
+            float randomPosX = ground[randomGround].transform.position.x;
+            float randomPosZ = ground[randomGround].transform.position.z;
             print("randomPosX: " + randomPosX);
             print("randomPosZ: " + randomPosZ);
 
@@ -255,11 +255,11 @@ public class Maze : MonoBehaviour
             }
             // The list is recreated on every pass, so the else branch below never runs.
             opponentPositions = new List<Vector3>();
-            Vector3 opponentPickupPosition = new Vector3(randomPosX, Opponent.transform.position.y, randomPosZ);
+            Vector3 opponentPosition = new Vector3(randomPosX, Opponent.transform.position.y, randomPosZ);
 
             if (opponentPositions.Count == 0)
             {
-                opponentPositions.Add(opponentPickupPosition);
+                opponentPositions.Add(opponentPosition);
             }
             else
             {
@@ -267,17 +267,17 @@ public class Maze : MonoBehaviour
                 {
                     if (Vector3.Distance(pos, PickupPos) <= 10.0f)
                     {
-                        randomPosX = ground[getRandomNumber].transform.position.x;
-                        randomPosZ = ground[getRandomNumber].transform.position.z;
-                        opponentPickupPosition = new Vector3(randomPosX, 0.8f, randomPosZ);
+                        randomPosX = ground[randomGround].transform.position.x;
+                        randomPosZ = ground[randomGround].transform.position.z;
+                        opponentPosition = new Vector3(randomPosX, 0.8f, randomPosZ);
                         Debug.Log("Repositioning Opponent");
                     }
                 }
-                opponentPositions.Add(opponentPickupPosition);
+                opponentPositions.Add(opponentPosition);
             }
 
-            GameObject opponents = Instantiate(Opponent, opponentPickupPosition, Quaternion.identity) as GameObject;
-            opponents.name = "opponent" + i;
+            GameObject opponent = Instantiate(Opponent, opponentPosition, Quaternion.identity) as GameObject;
+            opponent.name = "opponent" + i;
         }
     }
 
@@ -319,9 +319,9 @@ public class Maze : MonoBehaviour
         {
             // Dark ways may land on the same tile as each other or as an opponent, because no
             // spacing check is made.
-            int getRandomNumber = Random.Range(0, arraySizeGround);
-            float randomPosX = ground[getRandomNumber].transform.position.x;
-            float randomPosZ = ground[getRandomNumber].transform.position.z;
+            int randomGround = Random.Range(0, arraySizeGround);
+            float randomPosX = ground[randomGround].transform.position.x;
+            float randomPosZ = ground[randomGround].transform.position.z;
             print("randomPosX: " + randomPosX);
             print("randomPosZ: " + randomPosZ);
 

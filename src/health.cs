@@ -29,7 +29,7 @@ public class health : MonoBehaviour {
 	private float originalSpeed;
 
 	//coroutine to return to the main menu after three seconds
-	IEnumerator exitAppAfter3Seconds() {
+	IEnumerator loadMainMenuAfter3Seconds() {
 		yield return new WaitForSeconds(3); //wait for 3 seconds
 		Application.LoadLevel("MainMenu"); // load main menu scene
 	}
@@ -149,7 +149,7 @@ public class health : MonoBehaviour {
 			}
 			else {
 				infoScript.ShowMessage("GAME OVER!", false);				
-				StartCoroutine(exitAppAfter3Seconds());//allow 3 seconds to read message
+				StartCoroutine(loadMainMenuAfter3Seconds());//allow 3 seconds to read message
 			}
 		}
 	}
